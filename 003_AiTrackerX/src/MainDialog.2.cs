@@ -7,7 +7,6 @@ using LockheedMartin.Prepar3D.SimConnect;
 using System.Runtime.InteropServices;
 using System.Media;
 using AiTrackerX.Network;
-using AiTrackerX.AircraftData;
 
 namespace AiTrackerX
 {

@@ -372,7 +372,7 @@ namespace AiTrackerX
                 uint eventID = recEvent.uEventID;
                 switch ((int)eventID)
                 {
-                    case (int)EVENTS.OBJECT_ADDREMOVE:
+                    case (int)EVENTS.REMOVED_OBJECT:
                         methodName = "REMOVED_OBJECT";
                         if (Definitions.logNwpl) profile.logIt("REMOVED_OBJECT " + recEvent.dwData);
                         uint objectId = recEvent.dwData;
@@ -498,8 +498,8 @@ namespace AiTrackerX
         }
         private void simconnect_OnRecvEvent(SimConnect sender, SIMCONNECT_RECV_EVENT recEvent)
         {
-            // Events 2200 to 3199 in group NG8 are forwarded to the session as "eventId,data".
-            if (recEvent.uEventID >= 2200 && recEvent.uEventID <= 3199 && recEvent.uGroupID == (int)NOTIFICATION_GROUPS.NG8)
+            // Events 2200 to 3199 in SHARED_COCKPIT_GROUP are forwarded to the session as "eventId,data".
+            if (recEvent.uEventID >= 2200 && recEvent.uEventID <= 3199 && recEvent.uGroupID == (int)NOTIFICATION_GROUPS.SHARED_COCKPIT_GROUP)
             {
                 // An event that matches the head of ReceivedEventFifo is consumed and not sent
                 // again. Only the head is compared, so expected events must arrive in the order
@@ -560,22 +560,18 @@ namespace AiTrackerX
                             break;
                     }
                     break;
-                case EVENTS.FULLSCREEN:
-                case EVENTS.PAUSE_TOGGLE:
-                    break;
-                case EVENTS.SIMCONNECT_EVENT_SLEW_OFF:
-                    // When slew is switched off, a client claims control and announces that to the
-                    // session.
+                case EVENTS.MY_CONTROLS:
+                    // My Controls: a client claims control and announces that to the session.
                     if (isClient)
                     {
                         client.SendString(DataIdentifier.IHaveControl, "", false);
                         Network_SetControl(true);
                     }
                     break;
-                case EVENTS.VIEW: // Switch view
-                case EVENTS.VIEW_TOOL_TOWER_VIEW:
-                    // Changing view or switching to the tower view cancels following, but only
-                    // while a followed position is set.
+                case EVENTS.CRASHED:
+                case EVENTS.POS_CHANGE:
+                    // A crash or a position change cancels following, but only while a followed
+                    // position is set.
                     if (followedAiPosition != null) CancelFollowing(false);
                     break;
                 default:

@@ -9,33 +9,6 @@ namespace AiTrackerX
 {
 	public partial class MainDialog : Form
 	{
-        
-        public AiTrackerX.AiPlanes.AiHandler aiHandler;
-        
-        private AiTrackerX.AiPlanes.AiAircraft followedObject;
-
-        private TRACK_VIEW currentView;
-        
-        private Boolean followServerAircraft = false;
-
-        private AiTrackerX.AiPlanes.AiAircraft serverAircraft = null; 
-
-        private SimConnect simconnect = null;
-
-        public List<AiAircraft> realAi = new List<AiAircraft>();
-
-        public GeoLocation chaserPosition = null;
-
-        public UInt32 chaserObjectId = 0;
-
-        public List<AiAircraft> CreateAiChaserFiFo = new List<AiAircraft>();
-              
-        Definitions profile;
-
-        public Client client = null;
-
-        public Boolean isClient = false;
-
         /// <summary>
         /// Steers a chaser toward newPos by sending slew axis rates for altitude, pitch, heading,
         /// bank and forward speed, in that order. passedSeconds must be above zero, since every

@@ -138,6 +138,14 @@ namespace AiTrackerX
             KEY_FIVE, KEY_SIX, KEY_SEVEN, KEY_EIGHT, KEY_NINE
         }
 
+        /// <summary>
+        /// Pause state sent as the data of the Pause event; 1 is a full pause.
+        /// </summary>
+        public enum thePauseModes
+        {
+            PAUSE_STATE_FULL_PAUSE = 1
+        }
+
         [Flags]
         public enum Lights
         {

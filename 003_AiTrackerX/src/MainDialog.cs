@@ -342,7 +342,7 @@ namespace AiTrackerX
                     foreach (AiAircraft air in realAi)
                     {
                         // Aircraft with no bound request have nothing to cancel.
-                        if (air.boundDataRequest() != DATA_REQUESTS.INVALID)
+                        if (air.boundDataRequest() != DATA_REQUESTS.NO_REQUEST)
                         {
                             simconnect.RequestDataOnSimObject(air.boundDataRequest(), air.boundDefinition, air.objectId, SIMCONNECT_PERIOD.NEVER, SIMCONNECT_DATA_REQUEST_FLAG.DEFAULT, 0u, 0u, 0u);
                         }

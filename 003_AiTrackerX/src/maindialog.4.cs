@@ -570,10 +570,10 @@ namespace AiTrackerX
                                         timeInterval = dif.TotalSeconds;
                                         // The target is pushed ahead along the current heading by
                                         // the time since the last update. Example: 2 s at speed
-                                        // 100 gives a distance of 1.69 * 2 * 100 = 338.
+                                        // 100 gives a distance of 1.69 * 2 * 100 = 338 feet.
                                         GeoLocation headingLoc = GeoCalc.FindPointAtDistanceFrom(loc,
                                             GeoCalc.RadiansToDegrees(ai.CurrentLoc.Heading),
-                                            1.69 * timeInterval * loc.Speed);
+                                            1.69 * timeInterval * loc.Speed, 0);
                                         ai.networkTimer = DateTime.Now;
                                         // With slew on, the aircraft is slewed; with slew off, for
                                         // example during gear travel, it is moved by position
@@ -581,7 +581,7 @@ namespace AiTrackerX
                                         if (ai.slewOn)
                                         {
                                             SlewToPositionNetwork(ai.CurrentLoc, headingLoc, index, timeInterval, ai.slewset,
-                                                                    Network_GetAltAboveGroundFromString(comps));
+                                                                    Network_GetAltAboveGroundFromString(comps), 0, 0, 0);
                                         }
                                         else
                                         {
@@ -867,11 +867,11 @@ namespace AiTrackerX
 
                                     GeoLocation headingLoc = GeoCalc.FindPointAtDistanceFrom(loc,
                                         GeoCalc.RadiansToDegrees(ai.chaserPosition.Heading),
-                                        1.69 * timeInterval * loc.Speed);
+                                        1.69 * timeInterval * loc.Speed, 0);
                                     // The chaser is slewed toward the projected point using the
                                     // sim's own altAGL, not the sender's.
                                     SlewToPositionNetwork(ai.chaserPosition, headingLoc, ai.chaserObjectId, timeInterval, ai.slewset,
-                                                            struc.altAGL);
+                                                            struc.altAGL, 0, 0, 0);
                                 }
                                 // Returning after the first matching player ends the frame, since
                                 // one object id belongs to one player.
@@ -1068,10 +1068,10 @@ namespace AiTrackerX
                                             timeInterval = dif.TotalSeconds;
                                             GeoLocation headingLoc = GeoCalc.FindPointAtDistanceFrom(loc,
                                                 GeoCalc.RadiansToDegrees(ai.CurrentLoc.Heading),
-                                                1.69 * timeInterval * loc.Speed);
+                                                1.69 * timeInterval * loc.Speed, 0);
                                             ai.networkTimer = DateTime.Now;
                                             SlewToPositionNetwork(ai.CurrentLoc, headingLoc, index, timeInterval, ai.slewset,
-                                                                    Network_GetAltAboveGroundFromString(comps));
+                                                                    Network_GetAltAboveGroundFromString(comps), 0, 0, 0);
                                         }
                                         else
                                         {
@@ -1323,13 +1323,16 @@ namespace AiTrackerX
                                     {
                                         // Every 0.1 s, server sim variables without a set event
                                         // are written straight to the user aircraft. Those with a
-                                        // set event go through the 2500–2699 replies instead.
+                                        // set event go through the 2500–2699 replies instead. In a
+                                        // helicopter the spoiler and the three trims are skipped.
                                         if (timeIntervalSys >= 0.1)
                                         {
                                             lastNetworkSystemsSend = DateTime.Now;
                                             foreach (SimulatorVariable sv in Network_ServerSimvars)
                                             {
-                                                if ((sv.setThroughEvent == null) || (sv.setThroughEvent.Length == 0))
+                                                if (((sv.setThroughEvent == null) || (sv.setThroughEvent.Length == 0)) &&
+                                                    !(userInHelicopter && (sv.varname.Equals("SPOILERS HANDLE POSITION") || sv.varname.Equals("ELEVATOR TRIM POSITION")
+                                                    || sv.varname.Equals("AILERON TRIM PCT") || sv.varname.Equals("RUDDER TRIM PCT"))))
                                                 {
                                                     sendValue.dValue = sv.value;
                                                     simconnect.SetDataOnSimObject(sv.boundDefinition,
