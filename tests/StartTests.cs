@@ -8,7 +8,7 @@ namespace AiTrackerX.Tests
         [Fact]
         public void MainWindowComesUpWithTitleAndConnectOnly()
         {
-            MainDialog main = Ui.Run(() => { MainDialog m = MainDialog.Instance; m.Show(); return m; });
+            MainDialog main = Sim.Start();
             Ui.Run(() =>
             {
                 Assert.StartsWith("AI Tracker X Client (", main.Text);

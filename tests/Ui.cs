@@ -62,6 +62,12 @@ namespace AiTrackerX.Tests
             throw new MissingFieldException(name);
         }
 
+        public static void Set(object target, string name, object value)
+        {
+            Type t = target as Type ?? target.GetType();
+            t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target is Type ? null : target, value);
+        }
+
         public static object Call(object target, string method, params object[] args)
         {
             return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);

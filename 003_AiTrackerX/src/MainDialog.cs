@@ -313,6 +313,9 @@ namespace AiTrackerX
             // cancel each aircraft's data request; clearing first would leave those requests
             // running.
             closeConnection();
+            // Cleared so the next connection asks for the aircraft data and starts the frame loop
+            // again.
+            airFile = null;
             followedAiPosition = null;
             followedObject = null;
             realAi.Clear();
