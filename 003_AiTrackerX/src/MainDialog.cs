@@ -259,7 +259,6 @@ namespace AiTrackerX
         //
         private void button1_Click(object sender, EventArgs e)
         {
-            instance = null;
             this.Close();
         }
         private void setButtons(bool bConnect, bool bDisconnect, bool bFollow, bool bCancelFollow, bool bDispatch, bool bView)

@@ -292,6 +292,8 @@ namespace LockheedMartin.Prepar3D.SimConnect
             var s = new SIMCONNECT_RECV_SYSTEM_STATE { dwRequestID = Id(request), szString = "" };
             lock (Gate)
             {
+                // No aircraft loaded (the world names no aircraft file): AircraftLoaded gets no answer.
+                if (Nocase.Equals(state, "AircraftLoaded") && aircraftFile.Length == 0) return;
                 if (Nocase.Equals(state, "AircraftLoaded")) s.szString = aircraftFile;
                 if (Nocase.Equals(state, "Sim")) s.dwInteger = 1;
             }
