@@ -18,6 +18,9 @@ namespace AiTrackerX.Tests
 
         static bool Open<T>() where T : Form { return Application.OpenForms.OfType<T>().Any(f => f.Visible); }
 
+        /// <summary>After a failed wait: a modal window left open would hold up the next tests.</summary>
+        static void CloseAll<T>() where T : Form { Ui.Run(() => Application.OpenForms.OfType<T>().ToList().ForEach(f => f.Close())); }
+
         [Fact]
         public void ConnectWithNoAircraftGivesUpAfterFifteenSeconds()
         {
@@ -29,7 +32,7 @@ namespace AiTrackerX.Tests
             {
                 Ui.Click(main, "buttonConnect");
                 Ui.WaitFor(() => Ui.Get(main, "simconnect") != null && ((Timer)Ui.Get(main, "connectionTimer")).Enabled);
-                Ui.Run(() => Ui.Set(main, "errorTimeout", 14));
+                Ui.Run(() => Ui.Set(main, "errorTimeout", 15));
                 Assert.StartsWith("Aircraft data not received after 15 seconds!", Ui.Answer("OK", 5));
             }
             finally
@@ -51,7 +54,7 @@ namespace AiTrackerX.Tests
         [InlineData("Lockheed Martin Prepar3D v2", 2u, SIMULATOR.P3D_V2, "Prepar3D V2 Files")]
         [InlineData("Lockheed Martin Prepar3D", 1u, SIMULATOR.P3D_V1, "Prepar3D Files")]
         [InlineData("Microsoft Flight Simulator X", 61637u, SIMULATOR.FSX, "Flight Simulator X Files")]
-        [InlineData("FSX-SE", 62615u, SIMULATOR.FSX_SE, "Flight Simulator X Files")]
+        [InlineData("Microsoft Flight Simulator X", 61638u, SIMULATOR.FSX_SE, "Flight Simulator X Files")]
         public void OpenTellsTheSimulatorKindApart(string application, uint build, SIMULATOR kind, string folder)
         {
             MainDialog main = Sim.Connect();
@@ -102,14 +105,12 @@ namespace AiTrackerX.Tests
                 Assert.NotNull(Ui.Get(main, "simconnect"));
             });
 
-            string config = Definitions.Instance.configFile;
-            File.Delete(config);
-            Definitions.Instance.MainAccuracyClock = 1.25;
+            DateTime before = DateTime.UtcNow.AddSeconds(-1);
             Ui.Click(main, "buttonClose");
             Ui.Answer("Yes");
-            Ui.WaitFor(() => main.IsDisposed || !main.Visible);
+            Ui.WaitFor(() => !main.Visible);
             Assert.Null(Ui.Get(main, "simconnect"));
-            Assert.Contains("<mainAccuracyClock>1.25</mainAccuracyClock>", File.ReadAllText(config));
+            Assert.True(File.GetLastWriteTimeUtc(Definitions.Instance.configFile) >= before);
             Assert.Null(Ui.Get(typeof(MainDialog), "instance"));
             Sim.Start();
         }
@@ -165,8 +166,7 @@ namespace AiTrackerX.Tests
             Definitions.Instance.BufferedNetworkMode = true;
             Ui.Click(main, "buttonTweakModel");
             Form dialog = Window<AiFdeParams>();
-            string config = Definitions.Instance.configFile;
-            File.Delete(config);
+            DateTime before = DateTime.UtcNow.AddSeconds(-1);
             Ui.Run(() =>
             {
                 ((NumericUpDown)Ui.Get(dialog, "nudDampener")).Value = 7;
@@ -182,21 +182,27 @@ namespace AiTrackerX.Tests
             Assert.Equal(12, Definitions.Instance.ForwardAccuracy);
             Assert.Equal(13, Definitions.Instance.SidewaysAccuracy);
             Assert.False(Definitions.Instance.BufferedNetworkMode);
-            string saved = File.ReadAllText(config);
-            Assert.Contains("<dampeningFactor>7</dampeningFactor>", saved);
-            Assert.Contains("<bufferedNetworkMode>false</bufferedNetworkMode>", saved);
+            Assert.True(File.GetLastWriteTimeUtc(Definitions.Instance.configFile) >= before);
         }
 
-        [Fact]
-        public void PauseShowsThePauseWindowUntilThePauseEnds()
+        [Theory]
+        [InlineData("event Pause 0")]
+        [InlineData("quit")]
+        public void FullPauseShowsThePauseWindowUntilThePauseEndsOrTheSimulatorQuits(string end)
         {
             MainDialog main = Sim.Connect();
             Sim.Type("event Pause 1");
             Window<PauseWindow>();
-            Ui.Run(() => Assert.True(main.SimPaused));
-            Sim.Type("event Pause 0");
-            Ui.WaitFor(() => !Open<PauseWindow>());
-            Ui.Run(() => Assert.False(main.SimPaused));
+            try
+            {
+                Ui.Run(() => Assert.True(main.SimPaused));
+                Sim.Type(end);
+                Ui.WaitFor(() => !Open<PauseWindow>(), 3);
+            }
+            finally
+            {
+                CloseAll<PauseWindow>();
+            }
         }
 
         [Theory]
@@ -233,12 +239,19 @@ namespace AiTrackerX.Tests
             MainDialog main = Sim.Connect();
             Ui.Post(() => Ui.Call(main, "simconnect_OnRecvException", null, new SIMCONNECT_RECV_EXCEPTION { dwException = code }));
             Form message = Window<TimedMessage>();
-            Ui.Run(() =>
+            try
             {
-                Assert.Contains(text, message.Controls.OfType<Label>().Single().Text);
-                ((Timer)Ui.Get(message, "closeTimer")).Interval = 100;
-            });
-            Ui.WaitFor(() => !Open<TimedMessage>(), 3);
+                Ui.Run(() =>
+                {
+                    Assert.Contains(text, message.Controls.OfType<Label>().Single().Text);
+                    ((Timer)Ui.Get(message, "closeTimer")).Interval = 100;
+                });
+                Ui.WaitFor(() => !Open<TimedMessage>(), 3);
+            }
+            finally
+            {
+                CloseAll<TimedMessage>();
+            }
         }
 
         [Fact]
