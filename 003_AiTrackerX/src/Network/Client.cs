@@ -391,7 +391,7 @@ namespace AiTrackerX.Network
                                         if (sharerList.Contains(clientList[i].id))
                                         {
                                             // if ChangeModelForPlayer is successful = remove player from sharerList
-                                            if (MainDialog.Instance.Network_ChangeModelForPlayer(clientList[i].id, Definitions.chaserAircraft))
+                                            if ((bool)this.Invoke(new Func<int, string, bool>(MainDialog.Instance.Network_ChangeModelForPlayer), clientList[i].id, Definitions.chaserAircraft))
                                             {
                                                 sharerList.Remove(clientList[i].id);
                                             }
@@ -426,7 +426,7 @@ namespace AiTrackerX.Network
 
                         case DataIdentifier.AcceptAircraftShare:
                             this.Invoke(displayMessageDelegate, new object[] { "Aircraft share has been accepted" });
-                            MainDialog.Instance.Network_InitClientAircraftShare();
+                            this.Invoke(new MethodInvoker(MainDialog.Instance.Network_InitClientAircraftShare));
                             bAircraftShare.Text = "End Aircraft Sharing";
                             bMyControls.Enabled = true;
                             SendString(DataIdentifier.RequestWeightSync, id + "", true);
