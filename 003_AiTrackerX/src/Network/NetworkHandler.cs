@@ -43,12 +43,12 @@ namespace AiTrackerX.Network
 			InitializeComponent();
 			
 			serverIP.DataBindings.Add(new Binding("Text", profile, "ServerAdress", true, DataSourceUpdateMode.OnPropertyChanged)); 
-			udpPort.DataBindings.Add(new Binding("Value", profile, "UDPPort", true, DataSourceUpdateMode.OnPropertyChanged)); 
 			// Scale 1 divides by ten: increment 10 becomes 1.0, and maximum 655350 becomes 65535,
 			// the highest UDP port.
 			udpPort.Increment = new decimal(10, 0, 0, false, 1);
 			udpPort.Maximum = new decimal(655350, 0, 0, false, 1);
 			udpPort.Minimum = new decimal(0, 0, 0, false, 1);
+			udpPort.DataBindings.Add(new Binding("Value", profile, "UDPPort", true, DataSourceUpdateMode.OnPropertyChanged)); 
 			playerName.DataBindings.Add(new Binding("Text", profile, "PlayerName", true, DataSourceUpdateMode.OnPropertyChanged)); 
 			showOtherPlayers.Checked=profile.DisplayOtherPlayers;
 			sendOwnPosition.Checked=profile.SendOwnData;
