@@ -82,12 +82,129 @@ namespace AiTrackerX.Tests
             Ui.Run(() => { if (!client.IsDisposed) client.btnExit_Click(null, null); });
         }
 
+        /// <summary>An AcPosition message as the program writes it, for a player near the user aircraft.</summary>
+        internal static string Position(double lat, string callsign, string title)
+        {
+            GeoLocation loc = new GeoLocation(lat, -122.30, 3600, 0, 0, 1.5708, 150);
+            return (string)Ui.Run(() => Ui.Call(Sim.Main, "Network_GetStringFromLocation", loc, 3000.0, 4.2, 0.035, callsign, "Airline", "77", title, "Airplane"));
+        }
+
+        [Fact]
+        public void ClientLogsInChatsListsPlayersAndLogsOut()
+        {
+            Sim.Start();
+            using (Session session = new Session())
+            {
+                Definitions.Instance.PlayerName = "Alice";
+                Client client = Login();
+                try
+                {
+                    Assert.Equal("Connected on <127.0.0.1> UDP port <" + session.Port + ">", Ui.Run(() => ((StatusStrip)Ui.Get(client, "statusStrip1")).Items[0].Text));
+                    using (Peer bob = new Peer(session, "Bob"))
+                    {
+                        Ui.Run(() => ((TextBox)Ui.Get(client, "txtMessage")).Text = "hello bob");
+                        Ui.Click(client, "btnSend");
+                        bob.WaitFor(p => p.ChatDataIdentifier == DataIdentifier.Message && p.ChatMessage == "hello bob" && p.ChatName == "Alice");
+                        bob.Send(DataIdentifier.Message, "Bob", "hello alice");
+                        Ui.WaitFor(() => ((RichTextBox)Ui.Get(client, "rtxtConversation")).Text.Contains("Bob: hello alice"));
+                        bob.Send(DataIdentifier.AcPosition, "Bob", Position(47.46, "BOB1", "Beech Baron 58 Paint1"));
+                        Ui.WaitFor(() => ((ListBox)Ui.Get(client, "listBox1")).Items.Contains(bob.Id + " BOB1"));
+                    }
+                }
+                finally
+                {
+                    Exit(client);
+                }
+                session.WaitFor(l => l.StartsWith("recv") && l.Contains("LogOut"));
+            }
+        }
+
+        [Fact]
+        public void SilentServerEndsTheSessionWithAMessage()
+        {
+            Sim.Start();
+            using (Session session = new Session())
+            {
+                Client client = Login();
+                Ui.Run(() => Ui.Set(client, "lastPing", DateTime.Now.AddSeconds(-Definitions.NetworkTimeout - 1)));
+                Form message = Ui.WaitForWindow(f => f is AiTrackerX.Helpers.TimedMessage);
+                Assert.Contains("Server disconnected!", Ui.Run(() => string.Join("|", message.Controls.Cast<Control>().Select(c => c.Text))));
+                Ui.Run(() => message.Close());
+                Ui.WaitFor(() => client.IsDisposed && !Sim.Main.isClient);
+                session.WaitFor(l => l.StartsWith("recv") && l.Contains("LogOut"));
+            }
+        }
+
+        /// <summary>The objects of the simulator stand-in's world now: id, title, ATC id, lat, lon, alt.</summary>
+        internal static List<string[]> World()
+        {
+            int start = Sim.Said.Length;
+            Sim.Type("list");
+            List<string[]> objects = null;
+            Ui.WaitFor(() =>
+            {
+                string[] lines = Sim.Said.Substring(start).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+                int head = Array.FindIndex(lines, l => l.StartsWith("list "));
+                if (head < 0) return false;
+                int count = int.Parse(lines[head].Substring(5));
+                objects = lines.Skip(head + 1).Where(l => l.StartsWith("object\t")).Take(count).Select(l => l.Split('\t').Skip(1).ToArray()).ToList();
+                return objects.Count == count;
+            });
+            return objects;
+        }
+
+        /// <summary>The network player of that id once the simulator has created its aircraft.</summary>
+        internal static AiTrackerX.AiPlanes.AiAircraft Created(int networkId)
+        {
+            AiTrackerX.AiPlanes.AiAircraft ai = null;
+            Ui.WaitFor(() => (ai = Sim.Main.Network_Players.FirstOrDefault(p => p.networkId == networkId
+                && p.objectId != Definitions.createId && p.objectId != Definitions.suspendedId)) != null);
+            return ai;
+        }
+
+        [Fact]
+        public void OtherPlayerIsCreatedWithTheDefaultModelMovedAndRemovedOnLogout()
+        {
+            Sim.Start();
+            using (Session session = new Session())
+            {
+                Definitions.Instance.DisplayOtherPlayers = true;
+                Client client = Login();
+                try
+                {
+                    using (Peer bob = new Peer(session, "Bob"))
+                    {
+                        bob.Send(DataIdentifier.AcPosition, "Bob", Position(47.46, "BOB1", "Not Installed Model"));
+                        AiTrackerX.AiPlanes.AiAircraft ai = Created(bob.Id);
+                        Assert.Equal(Definitions.defaultAIModel, ai.planeModel);
+                        string id = ai.objectId.ToString();
+                        Assert.Contains(World(), o => o[0] == id && o[1] == Definitions.defaultAIModel && o[2] == "BOB1");
+                        for (int i = 1; i <= 10; i++)
+                        {
+                            bob.Send(DataIdentifier.AcPosition, "Bob", Position(47.46 + i * 0.0005, "BOB1", "Not Installed Model"));
+                            System.Threading.Thread.Sleep(100);
+                        }
+                        DateTime end = DateTime.Now.AddSeconds(10);
+                        while (!World().Any(o => o[0] == id && double.Parse(o[3], System.Globalization.CultureInfo.InvariantCulture) > 47.462))
+                            Assert.True(DateTime.Now < end, "the aircraft did not move");
+                        bob.Send(DataIdentifier.LogOut, "Bob", bob.Id.ToString());
+                        Ui.WaitFor(() => Sim.Main.Network_Players.Count == 0);
+                        Assert.DoesNotContain(World(), o => o[0] == id);
+                    }
+                }
+                finally
+                {
+                    Exit(client);
+                }
+            }
+        }
+
         [Fact]
         public void NetworkDialogSavesItsFieldsAndRunsTheClient()
         {
+            MainDialog main = Sim.Start();
             using (Session session = new Session())
             {
-                MainDialog main = Sim.Start();
                 Sim.Connect();
                 Definitions profile = Definitions.Instance;
                 profile.DisplayOtherPlayers = profile.SendOwnData = profile.SyncWeather = false;
