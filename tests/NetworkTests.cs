@@ -143,7 +143,9 @@ namespace AiTrackerX.Tests
             List<string[]> objects = null;
             Ui.WaitFor(() =>
             {
-                string[] lines = Sim.Said.Substring(start).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+                string said;
+                try { said = Sim.Said; } catch (ArgumentOutOfRangeException) { return false; } // read while the stand-in writes
+                string[] lines = said.Substring(start).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
                 int head = Array.FindIndex(lines, l => l.StartsWith("list "));
                 if (head < 0) return false;
                 int count = int.Parse(lines[head].Substring(5));
@@ -190,6 +192,53 @@ namespace AiTrackerX.Tests
                         bob.Send(DataIdentifier.LogOut, "Bob", bob.Id.ToString());
                         Ui.WaitFor(() => Sim.Main.Network_Players.Count == 0);
                         Assert.DoesNotContain(World(), o => o[0] == id);
+                    }
+                }
+                finally
+                {
+                    Exit(client);
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData("expiry")]
+        [InlineData("AcCrash")]
+        [InlineData("ServerShutdown")]
+        [InlineData("Reload")]
+        public void OtherPlayerIsRemoved(string how)
+        {
+            Sim.Start();
+            using (Session session = new Session())
+            {
+                Definitions.Instance.DisplayOtherPlayers = true;
+                Client client = Login();
+                try
+                {
+                    using (Peer bob = new Peer(session, "Bob"))
+                    {
+                        bob.Send(DataIdentifier.AcPosition, "Bob", Position(47.46, "BOB1", "Beech Baron 58 Paint1"));
+                        string id = Created(bob.Id).objectId.ToString();
+                        if (how == "expiry")
+                            Ui.Run(() => client.clientList[0].lastPong = DateTime.Now.AddSeconds(-Definitions.NetworkTimeout - 1));
+                        else
+                            session.Type(how == "AcCrash" ? "AcCrash " + bob.Id : how);
+                        if (how == "Reload")
+                            Assert.Equal("Server reloading - please reconnect!", Ui.Answer("OK"));
+                        Ui.WaitFor(() => Sim.Main.Network_Players.Count == 0 && !((ListBox)Ui.Get(client, "listBox1")).Items.Contains(bob.Id + " BOB1") == (how != "AcCrash"));
+                        Assert.DoesNotContain(World(), o => o[0] == id);
+                        if (how == "ServerShutdown")
+                        {
+                            Form message = Ui.WaitForWindow(f => f is AiTrackerX.Helpers.TimedMessage);
+                            Ui.Run(() => message.Close());
+                            Ui.WaitFor(() => client.IsDisposed);
+                        }
+                        if (how == "AcCrash")
+                        {
+                            // The session goes on: the player comes back with its next position.
+                            bob.Send(DataIdentifier.AcPosition, "Bob", Position(47.46, "BOB1", "Beech Baron 58 Paint1"));
+                            Created(bob.Id);
+                        }
                     }
                 }
                 finally

@@ -354,8 +354,10 @@ namespace AiTrackerX.Network
                         case DataIdentifier.AcCrash:
                             if (receivedData.ChatMessage != null)
                             {
-                                MainDialog.Instance.Network_RemoveOnePlayer(receivedData.ChatMessage);
-                                int crashID = int.Parse(receivedData.ChatMessage.Substring(0, receivedData.ChatMessage.IndexOf(Definitions.CsvChar)));
+                                // AcCrash carries the player id, maybe followed by more fields.
+                                string crashStr = receivedData.ChatMessage.Split(Definitions.CsvChar)[0];
+                                MainDialog.Instance.Network_RemoveOnePlayer(crashStr);
+                                int crashID = int.Parse(crashStr);
                                 for (int i = 0; i < playerQueue.Count; i++)
                                 {
                                     if (playerQueue[i].id == crashID)
@@ -544,6 +546,8 @@ namespace AiTrackerX.Network
                                     clientSocket.Close();
                                 }
                                 catch (Exception) { }
+                                // closed: no logout from it when the window closes
+                                clientSocket = null;
                             }
                             MainDialog.Instance.RemoveAllObjects();
                             MessageBox.Show("Server reloading - please reconnect!", "AiTracker X Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
