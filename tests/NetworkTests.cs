@@ -249,6 +249,117 @@ namespace AiTrackerX.Tests
         }
 
         [Fact]
+        public void OwnAircraftIsSentEveryTenthOfASecond()
+        {
+            Sim.Start();
+            using (Session session = new Session())
+            {
+                Definitions.Instance.SendOwnData = true;
+                Client client = Login();
+                try
+                {
+                    session.WaitFor(l => l.StartsWith("recv") && l.Contains(" AcPosition "));
+                    System.Threading.Thread.Sleep(1000);
+                    List<string> sent;
+                    lock (Ui.Get(session, "printed")) sent = ((List<string>)Ui.Get(session, "printed")).Where(l => l.StartsWith("recv") && l.Contains(" AcPosition ")).ToList();
+                    Assert.InRange(sent.Count, 6, 16);
+                    string[] fields = sent.Last().Substring(sent.Last().IndexOf("msg=") + 4).Split(';');
+                    Assert.Equal(41, fields.Length);
+                    Assert.Equal("47.44900000000000", fields[1]);
+                    Assert.Equal("Mooney Bravo", fields[7]);
+                }
+                finally
+                {
+                    Exit(client);
+                }
+            }
+        }
+
+        [Fact]
+        public void TimeAndWeatherComeFromTheSessionByButtonAndPeriodically()
+        {
+            Sim.Start();
+            using (Session session = new Session("KSEA 141220Z 18005KT 9999 SCT040 12/08 Q1020"))
+            {
+                Definitions.Instance.SyncWeather = true;
+                Definitions.Instance.SyncWeatherMinutes = 5;
+                int start = Sim.Said.Length;
+                Client client = Login();
+                try
+                {
+                    // The periodic sync asks at once, then every SyncWeatherMinutes.
+                    Ui.WaitFor(() => Sim.Said.Substring(start).Contains("weather GLOB 141220Z 18005KT 9999 SCT040 12/08 Q1020"));
+                    start = Sim.Said.Length;
+                    Ui.Run(() => Ui.Set(client, "lastMetar", DateTime.Now.AddSeconds(-1)));
+                    Ui.WaitFor(() => Sim.Said.Substring(start).Contains("weather GLOB 141220Z"));
+                    Assert.True(Ui.Run(() => (DateTime)Ui.Get(client, "lastMetar") > DateTime.Now.AddMinutes(4)));
+                    start = Sim.Said.Length;
+                    Ui.Click(client, "buttonRequestTimeWeather");
+                    DateTime now = DateTime.UtcNow;
+                    Ui.WaitFor(() => Sim.Said.Substring(start).Contains("ZULU_MINUTES_SET"));
+                    string said = Sim.Said.Substring(start);
+                    Assert.Contains("weather GLOB 141220Z", said);
+                    Assert.Contains("event 0 ZULU_YEAR_SET " + now.Year, said);
+                    Assert.Contains("event 0 ZULU_DAY_SET " + now.DayOfYear, said);
+                    Assert.Contains("event 0 ZULU_HOURS_SET " + now.Hour, said);
+                }
+                finally
+                {
+                    Exit(client);
+                }
+            }
+        }
+
+        [Fact]
+        public void ChangeModelsWindowCreatesThePlayerAgainWithTheChosenModel()
+        {
+            Sim.Start();
+            using (Session session = new Session())
+            {
+                Definitions.Instance.DisplayOtherPlayers = true;
+                List<string> models = Definitions.Instance.AIModels;
+                Definitions.Instance.AIModels = new List<string> { "Beech Baron 58 Paint1", "Boeing 737-800 Paint1" };
+                Client client = Login();
+                try
+                {
+                    using (Peer bob = new Peer(session, "Bob"))
+                    {
+                        string position = Position(47.46, "BOB1", "Beech Baron 58 Paint1");
+                        // Bob keeps flying: his position every 0.1 s, as the program sends its own.
+                        using (new System.Threading.Timer(_ => bob.Send(DataIdentifier.AcPosition, "Bob", position), null, 0, 100))
+                        {
+                            string oldId = Created(bob.Id).objectId.ToString();
+                            Ui.WaitFor(() => Sim.Main.playerTable.Rows.Count == 1);
+                            Ui.Click(client, "buttonChangeModels");
+                            Form window = Ui.WaitForWindow(f => f is AiTrackerX.Helpers.AircraftDisplay);
+                            Ui.Run(() =>
+                            {
+                                DataGridView grid = (DataGridView)Ui.Get(window, "gridPlayers");
+                                Assert.Equal(bob.Id, grid.Rows[0].Cells["Id"].Value);
+                                grid.CurrentCell = grid.Rows[0].Cells[0];
+                                ComboBox combo = (ComboBox)Ui.Get(window, "comboModels");
+                                Assert.Equal(Definitions.Instance.AIModels, combo.Items.Cast<string>());
+                                combo.SelectedItem = "Boeing 737-800 Paint1";
+                            });
+                            Ui.Click(window, "buttonChange");
+                            Ui.WaitFor(() => Sim.Main.Network_Players.Any(p => p.networkId == bob.Id && p.planeModel == "Boeing 737-800 Paint1"
+                                && p.objectId != Definitions.createId && p.objectId != Definitions.suspendedId && p.objectId.ToString() != oldId));
+                            List<string[]> world = World();
+                            Assert.DoesNotContain(world, o => o[0] == oldId);
+                            Assert.Contains(world, o => o[1] == "Boeing 737-800 Paint1" && o[2] == "BOB1");
+                            Ui.Run(() => window.Close());
+                        }
+                    }
+                }
+                finally
+                {
+                    Exit(client);
+                    Definitions.Instance.AIModels = models;
+                }
+            }
+        }
+
+        [Fact]
         public void NetworkDialogSavesItsFieldsAndRunsTheClient()
         {
             MainDialog main = Sim.Start();
