@@ -79,7 +79,8 @@ namespace AiTrackerX.Tests
 
         internal static void Exit(Client client)
         {
-            Ui.Run(() => { if (!client.IsDisposed) client.btnExit_Click(null, null); });
+            Ui.Post(() => { if (!client.IsDisposed) client.btnExit_Click(null, null); });
+            Ui.WaitFor(() => client.IsDisposed);
         }
 
         /// <summary>An AcPosition message as the program writes it, for a player near the user aircraft.</summary>
@@ -317,9 +318,10 @@ namespace AiTrackerX.Tests
             using (Session session = new Session())
             {
                 Definitions.Instance.DisplayOtherPlayers = true;
+                Client client = Login();
+                // Set after the Network dialog has saved the settings, so the aircraft list file keeps its models.
                 List<string> models = Definitions.Instance.AIModels;
                 Definitions.Instance.AIModels = new List<string> { "Beech Baron 58 Paint1", "Boeing 737-800 Paint1" };
-                Client client = Login();
                 try
                 {
                     using (Peer bob = new Peer(session, "Bob"))
