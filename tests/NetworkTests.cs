@@ -65,7 +65,8 @@ namespace AiTrackerX.Tests
             Ui.Click(main, "buttonNetwork");
             Form dialog = Ui.WaitForWindow(f => f is NetworkHandler);
             Ui.Click(dialog, "button_RunClient");
-            return (Client)Ui.WaitForWindow(f => f is Client);
+            Ui.WaitFor(() => main.client != null && main.client.Visible);
+            return Ui.Run(() => main.client);
         }
 
         /// <summary>Client window opened and logged in to the session.</summary>
@@ -79,8 +80,9 @@ namespace AiTrackerX.Tests
 
         internal static void Exit(Client client)
         {
+            // Also after a failed step: no assertion here hides the failure.
             Ui.Post(() => { if (!client.IsDisposed) client.btnExit_Click(null, null); });
-            Ui.WaitFor(() => client.IsDisposed);
+            for (int i = 0; i < 100 && !Ui.Run(() => client.IsDisposed); i++) System.Threading.Thread.Sleep(100);
         }
 
         /// <summary>An AcPosition message as the program writes it, for a player near the user aircraft.</summary>
@@ -144,9 +146,7 @@ namespace AiTrackerX.Tests
             List<string[]> objects = null;
             Ui.WaitFor(() =>
             {
-                string said;
-                try { said = Sim.Said; } catch (ArgumentOutOfRangeException) { return false; } // read while the stand-in writes
-                string[] lines = said.Substring(start).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+                string[] lines = Sim.Said.Substring(start).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
                 int head = Array.FindIndex(lines, l => l.StartsWith("list "));
                 if (head < 0) return false;
                 int count = int.Parse(lines[head].Substring(5));
@@ -253,6 +253,8 @@ namespace AiTrackerX.Tests
         public void OwnAircraftIsSentEveryTenthOfASecond()
         {
             Sim.Start();
+            // Other tests move the user aircraft.
+            Sim.Type("set 0 PLANE LATITUDE=47.449");
             using (Session session = new Session())
             {
                 Definitions.Instance.SendOwnData = true;

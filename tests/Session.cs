@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Xunit;
 
@@ -44,7 +45,7 @@ namespace AiTrackerX.Tests
         public void Type(string line) { server.StandardInput.WriteLine(line); server.StandardInput.Flush(); }
 
         /// <summary>Waits for a printed line that matches and returns it.</summary>
-        public string WaitFor(Func<string, bool> match, int seconds = 10)
+        public string WaitFor(Func<string, bool> match, int seconds = 10, [CallerLineNumber] int caller = 0)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (true)
@@ -54,7 +55,7 @@ namespace AiTrackerX.Tests
                     string line = printed.FirstOrDefault(match);
                     if (line != null) return line;
                 }
-                Assert.True(DateTime.Now < end, "server printed no such line within " + seconds + " s");
+                Assert.True(DateTime.Now < end, "server printed no line asked for at line " + caller + " within " + seconds + " s");
                 Thread.Sleep(50);
             }
         }

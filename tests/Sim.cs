@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace AiTrackerX.Tests
@@ -19,17 +20,18 @@ namespace AiTrackerX.Tests
 
         static Lines input = new Lines();
         static StringWriter said = new StringWriter();
+        static TextWriter error = TextWriter.Synchronized(said);
 
         static Sim()
         {
             Console.SetIn(input);
-            Console.SetError(TextWriter.Synchronized(said));
+            Console.SetError(error);
         }
 
         public static void Type(string line) { input.Queue.Add(line); }
 
         /// <summary>Everything the stand-in wrote to standard error so far.</summary>
-        public static string Said { get { return said.ToString(); } }
+        public static string Said { get { lock (error) return said.ToString(); } }
 
         public static MainDialog Main { get { return Ui.Run(() => { MainDialog m = MainDialog.Instance; m.Show(); return m; }); } }
 
@@ -40,8 +42,15 @@ namespace AiTrackerX.Tests
         {
             Ui.Run(() =>
             {
+                // Windows a failed test left open would stand in the way of this one.
+                foreach (Form left in Application.OpenForms.Cast<Form>().Where(f => !(f is MainDialog)).ToList())
+                {
+                    left.Close();
+                }
                 MainDialog old = (MainDialog)Ui.Get(typeof(MainDialog), "instance");
                 if (old == null) return;
+                // Its connection timer is not part of the window and would tick on.
+                ((Timer)Ui.Get(old, "connectionTimer")).Stop();
                 if (Ui.Get(old, "simconnect") != null) Ui.Call(old, "buttonDisconnect_Click", null, EventArgs.Empty);
                 Ui.Set(typeof(MainDialog), "instance", null);
                 old.Dispose();

@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -41,12 +43,12 @@ namespace AiTrackerX.Tests
         /// <summary>For actions that open a modal window: they go on while the test waits.</summary>
         public static void Post(Action a) { anchor.BeginInvoke(a); }
 
-        public static void WaitFor(Func<bool> condition, int seconds = 10)
+        public static void WaitFor(Func<bool> condition, int seconds = 10, [CallerFilePath] string file = "", [CallerLineNumber] int line = 0)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!Run(condition))
             {
-                Assert.True(DateTime.Now < end, "condition not met within " + seconds + " s");
+                Assert.True(DateTime.Now < end, "condition at " + Path.GetFileName(file) + ":" + line + " not met within " + seconds + " s");
                 Thread.Sleep(50);
             }
         }

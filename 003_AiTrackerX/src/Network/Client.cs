@@ -329,237 +329,245 @@ namespace AiTrackerX.Network
                     lastPing = DateTime.Now;
                     Packet receivedData = new Packet(this.dataStream);
 
-                    switch (receivedData.ChatDataIdentifier)
+                    // The packet is handled on the window's thread, which owns the controls
+                    // and the player lists; a case that returns stops listening.
+                    bool goOn = false;
+                    this.Invoke((MethodInvoker)delegate
                     {
-                        case DataIdentifier.Message:
-                            if (receivedData.ChatMessage != null)
-                            {
-                                this.Invoke(displayMessageDelegate, new object[] { string.Format("{0}: {1}", receivedData.ChatName, receivedData.ChatMessage) });
-                            }
-                            break;
-
-                        case DataIdentifier.LogInConfirm:
-                            lastPing = DateTime.Now;
-                            connected = true;
-                            id = int.Parse(receivedData.ChatMessage);
-                            btnSend.Enabled = true;
-                            buttonChangeModels.Enabled = true;
-                            bMyControls.Enabled = false;
-                            buttonRequestTimeWeather.Enabled = true;
-                            buttonConnect.Enabled = false;
-                            toolStripStatusLabel1.Text = "Connected on <" + profile.ServerAdress + "> UDP port <" + profile.UDPPort + ">";
-                            SendConfimation(receivedData);
-                            break;
-
-                        case DataIdentifier.AcCrash:
-                            if (receivedData.ChatMessage != null)
-                            {
-                                // AcCrash carries the player id, maybe followed by more fields.
-                                string crashStr = receivedData.ChatMessage.Split(Definitions.CsvChar)[0];
-                                MainDialog.Instance.Network_RemoveOnePlayer(crashStr);
-                                int crashID = int.Parse(crashStr);
-                                for (int i = 0; i < playerQueue.Count; i++)
+                        switch (receivedData.ChatDataIdentifier)
+                        {
+                            case DataIdentifier.Message:
+                                if (receivedData.ChatMessage != null)
                                 {
-                                    if (playerQueue[i].id == crashID)
+                                    this.Invoke(displayMessageDelegate, new object[] { string.Format("{0}: {1}", receivedData.ChatName, receivedData.ChatMessage) });
+                                }
+                                break;
+
+                            case DataIdentifier.LogInConfirm:
+                                lastPing = DateTime.Now;
+                                connected = true;
+                                id = int.Parse(receivedData.ChatMessage);
+                                btnSend.Enabled = true;
+                                buttonChangeModels.Enabled = true;
+                                bMyControls.Enabled = false;
+                                buttonRequestTimeWeather.Enabled = true;
+                                buttonConnect.Enabled = false;
+                                toolStripStatusLabel1.Text = "Connected on <" + profile.ServerAdress + "> UDP port <" + profile.UDPPort + ">";
+                                SendConfimation(receivedData);
+                                break;
+
+                            case DataIdentifier.AcCrash:
+                                if (receivedData.ChatMessage != null)
+                                {
+                                    // AcCrash carries the player id, maybe followed by more fields.
+                                    string crashStr = receivedData.ChatMessage.Split(Definitions.CsvChar)[0];
+                                    MainDialog.Instance.Network_RemoveOnePlayer(crashStr);
+                                    int crashID = int.Parse(crashStr);
+                                    for (int i = 0; i < playerQueue.Count; i++)
                                     {
-                                        playerQueue.RemoveAt(i);
+                                        if (playerQueue[i].id == crashID)
+                                        {
+                                            playerQueue.RemoveAt(i);
+                                            clientList.RemoveAt(i);
+                                            break;
+                                        }
+                                    }
+                                }
+                                break;
+
+                            case DataIdentifier.AcPosition:
+                                // Packet received has message attached so process it
+                                if (receivedData.ChatMessage != null)
+                                {
+                                    // use the sender network ID to check if we already have data on this player/sender
+                                    int idMask = int.Parse(receivedData.ChatMessage.Substring(0, receivedData.ChatMessage.IndexOf(Definitions.CsvChar)));
+                                    bool dataFound = false;
+                                    // iterate through the player queue and look for a NetID match
+                                    for (int i = 0; i < playerQueue.Count; i++)
+                                    {
+                                        // NetID match (player already known)
+                                        if (playerQueue[i].id == idMask)
+                                        {
+                                            // set match flag
+                                            dataFound = true;
+                                            // update message for this player
+                                            playerQueue[i].UpdateMessage(receivedData.ChatMessage);
+                                            // update heartbeat time (this is the player heartbeat)
+                                            clientList[i].lastPong = DateTime.Now;
+                                            // Aircraft sharing = change from stock model if this player has this status
+                                            if (sharerList.Contains(clientList[i].id))
+                                            {
+                                                // if ChangeModelForPlayer is successful = remove player from sharerList
+                                                if (MainDialog.Instance.Network_ChangeModelForPlayer(clientList[i].id, Definitions.chaserAircraft))
+                                                {
+                                                    sharerList.Remove(clientList[i].id);
+                                                }
+                                            }
+                                            // found match so break out
+                                            break;
+                                        }
+                                    }
+                                    // player (NetID) unknown so we need a new one
+                                    if (!dataFound)
+                                    {
+                                        // split packet to get byte field inputs
+                                        string[] posStrings = receivedData.ChatMessage.Split(Definitions.CsvChar);
+                                        // create new client entry
+                                        ClientData cd = new ClientData();
+                                        // collect ATC ID
+                                        cd.name = MainDialog.Instance.Network_GetPlayerNameFromString(posStrings).atcId;
+                                        // create id from field 1 in packet
+                                        cd.id = int.Parse(posStrings[0]);
+                                        // get current system time
+                                        cd.lastPong = DateTime.Now;
+                                        // add to list
+                                        clientList.Add(cd);
+                                        // add to client view
+                                        AddEntryToClientView(cd.id, cd.name);
+                                        // Add to the client comm sets just for client view room
+                                        playerQueue.Add(new CommSet(idMask, receivedData.ChatMessage));
+                                        createQueue.Add(new CommSet(idMask, receivedData.ChatMessage));
+                                    }
+                                }
+                                break;
+
+                            case DataIdentifier.AcceptAircraftShare:
+                                this.Invoke(displayMessageDelegate, new object[] { "Aircraft share has been accepted" });
+                                MainDialog.Instance.Network_InitClientAircraftShare();
+                                bAircraftShare.Text = "End Aircraft Sharing";
+                                bMyControls.Enabled = true;
+                                SendString(DataIdentifier.RequestWeightSync, id + "", true);
+                                break;
+
+                            case DataIdentifier.DenyAircraftShare:
+                                bAircraftShare.Text = "Request Aircraft Sharing";
+                                this.Invoke(displayMessageDelegate, new object[] { string.Format("Aircraft share has been denied") });
+                                bMyControls.Enabled = false;
+                                break;
+
+                            case DataIdentifier.RequestAircraftShare:
+                                SendConfimation(receivedData);
+                                this.sharerList.Add(int.Parse(receivedData.ChatMessage));
+                                break;
+
+                            case DataIdentifier.EndAircraftShare:
+                                SendConfimation(receivedData);
+                                MainDialog.Instance.Network_RemoveOnePlayer(receivedData.ChatMessage);
+                                break;
+
+                            case DataIdentifier.IHaveControl:
+                                SendConfimation(receivedData);
+                                this.Invoke(displayMessageDelegate, new object[] { string.Format("{0}: has taken control", receivedData.ChatName) });
+                                MainDialog.Instance.Network_SetControl(false);
+                                break;
+
+                            case DataIdentifier.AxisEvent:
+                                MainDialog.Instance.Network_SetLevers(receivedData.ChatMessage);
+                                break;
+
+                            case DataIdentifier.KeyEvent:
+                                MainDialog.Instance.Network_FireKeyEvent(receivedData.ChatMessage);
+                                break;
+
+                            case DataIdentifier.SimVar:
+                                MainDialog.Instance.Network_SetSimVar(receivedData.ChatMessage);
+                                break;
+
+                            case DataIdentifier.Confirmation:
+                                for (int i = 0; i < sendQueue.Count; i++)
+                                {
+                                    if (sendQueue[i].Id == receivedData.Id)
+                                    {
+                                        sendQueue.RemoveAt(i);
+                                        break;
+                                    }
+                                }
+                                break;
+
+                            case DataIdentifier.WeatherSet:
+
+                                MainDialog.Instance.Network_SetWeather(receivedData.ChatMessage);
+                                break;
+
+                            case DataIdentifier.TimeSet:
+
+                                MainDialog.Instance.Network_SetTime(receivedData.ChatMessage);
+                                break;
+
+                            case DataIdentifier.LogOut:
+                                for (int i = 0; i < clientList.Count; i++)
+                                {
+                                    if (clientList[i].id == int.Parse(receivedData.ChatMessage))
+                                    {
+                                        MainDialog.Instance.Network_RemoveOnePlayer(receivedData.ChatMessage);
+                                        RemoveEntryFromClientView(clientList[i].id);
                                         clientList.RemoveAt(i);
                                         break;
                                     }
                                 }
-                            }
-                            break;
-
-                        case DataIdentifier.AcPosition:
-                            // Packet received has message attached so process it
-                            if (receivedData.ChatMessage != null)
-                            {
-                                // use the sender network ID to check if we already have data on this player/sender
-                                int idMask = int.Parse(receivedData.ChatMessage.Substring(0, receivedData.ChatMessage.IndexOf(Definitions.CsvChar)));
-                                bool dataFound = false;
-                                // iterate through the player queue and look for a NetID match
+                                int logoutID = int.Parse(receivedData.ChatMessage);
                                 for (int i = 0; i < playerQueue.Count; i++)
                                 {
-                                    // NetID match (player already known)
-                                    if (playerQueue[i].id == idMask)
+                                    if (playerQueue[i].id == logoutID)
                                     {
-                                        // set match flag
-                                        dataFound = true;
-                                        // update message for this player
-                                        playerQueue[i].UpdateMessage(receivedData.ChatMessage);
-                                        // update heartbeat time (this is the player heartbeat)
-                                        clientList[i].lastPong = DateTime.Now;
-                                        // Aircraft sharing = change from stock model if this player has this status
-                                        if (sharerList.Contains(clientList[i].id))
-                                        {
-                                            // if ChangeModelForPlayer is successful = remove player from sharerList
-                                            if ((bool)this.Invoke(new Func<int, string, bool>(MainDialog.Instance.Network_ChangeModelForPlayer), clientList[i].id, Definitions.chaserAircraft))
-                                            {
-                                                sharerList.Remove(clientList[i].id);
-                                            }
-                                        }
-                                        // found match so break out
+                                        playerQueue.RemoveAt(i);
                                         break;
                                     }
                                 }
-                                // player (NetID) unknown so we need a new one
-                                if (!dataFound)
-                                {
-                                    // split packet to get byte field inputs
-                                    string[] posStrings = receivedData.ChatMessage.Split(Definitions.CsvChar);
-                                    // create new client entry
-                                    ClientData cd = new ClientData();
-                                    // collect ATC ID
-                                    cd.name = MainDialog.Instance.Network_GetPlayerNameFromString(posStrings).atcId;
-                                    // create id from field 1 in packet
-                                    cd.id = int.Parse(posStrings[0]);
-                                    // get current system time
-                                    cd.lastPong = DateTime.Now;
-                                    // add to list
-                                    clientList.Add(cd);
-                                    // add to client view
-                                    AddEntryToClientView(cd.id, cd.name);
-                                    // Add to the client comm sets just for client view room
-                                    playerQueue.Add(new CommSet(idMask, receivedData.ChatMessage));
-                                    createQueue.Add(new CommSet(idMask, receivedData.ChatMessage));
-                                }
-                            }
-                            break;
+                                break;
 
-                        case DataIdentifier.AcceptAircraftShare:
-                            this.Invoke(displayMessageDelegate, new object[] { "Aircraft share has been accepted" });
-                            this.Invoke(new MethodInvoker(MainDialog.Instance.Network_InitClientAircraftShare));
-                            bAircraftShare.Text = "End Aircraft Sharing";
-                            bMyControls.Enabled = true;
-                            SendString(DataIdentifier.RequestWeightSync, id + "", true);
-                            break;
-
-                        case DataIdentifier.DenyAircraftShare:
-                            bAircraftShare.Text = "Request Aircraft Sharing";
-                            this.Invoke(displayMessageDelegate, new object[] { string.Format("Aircraft share has been denied") });
-                            bMyControls.Enabled = false;
-                            break;
-
-                        case DataIdentifier.RequestAircraftShare:
-                            SendConfimation(receivedData);
-                            this.sharerList.Add(int.Parse(receivedData.ChatMessage));
-                            break;
-
-                        case DataIdentifier.EndAircraftShare:
-                            SendConfimation(receivedData);
-                            MainDialog.Instance.Network_RemoveOnePlayer(receivedData.ChatMessage);
-                            break;
-
-                        case DataIdentifier.IHaveControl:
-                            SendConfimation(receivedData);
-                            this.Invoke(displayMessageDelegate, new object[] { string.Format("{0}: has taken control", receivedData.ChatName) });
-                            MainDialog.Instance.Network_SetControl(false);
-                            break;
-
-                        case DataIdentifier.AxisEvent:
-                            MainDialog.Instance.Network_SetLevers(receivedData.ChatMessage);
-                            break;
-
-                        case DataIdentifier.KeyEvent:
-                            MainDialog.Instance.Network_FireKeyEvent(receivedData.ChatMessage);
-                            break;
-
-                        case DataIdentifier.SimVar:
-                            MainDialog.Instance.Network_SetSimVar(receivedData.ChatMessage);
-                            break;
-
-                        case DataIdentifier.Confirmation:
-                            for (int i = 0; i < sendQueue.Count; i++)
-                            {
-                                if (sendQueue[i].Id == receivedData.Id)
-                                {
-                                    sendQueue.RemoveAt(i);
-                                    break;
-                                }
-                            }
-                            break;
-
-                        case DataIdentifier.WeatherSet:
-
-                            MainDialog.Instance.Network_SetWeather(receivedData.ChatMessage);
-                            break;
-
-                        case DataIdentifier.TimeSet:
-
-                            MainDialog.Instance.Network_SetTime(receivedData.ChatMessage);
-                            break;
-
-                        case DataIdentifier.LogOut:
-                            for (int i = 0; i < clientList.Count; i++)
-                            {
-                                if (clientList[i].id == int.Parse(receivedData.ChatMessage))
-                                {
-                                    MainDialog.Instance.Network_RemoveOnePlayer(receivedData.ChatMessage);
-                                    RemoveEntryFromClientView(clientList[i].id);
-                                    clientList.RemoveAt(i);
-                                    break;
-                                }
-                            }
-                            int logoutID = int.Parse(receivedData.ChatMessage);
-                            for (int i = 0; i < playerQueue.Count; i++)
-                            {
-                                if (playerQueue[i].id == logoutID)
-                                {
-                                    playerQueue.RemoveAt(i);
-                                    break;
-                                }
-                            }
-                            break;
-
-                        case DataIdentifier.ServerShutdown:
-                            connected = false;
-                            MainDialog.Instance.Network_RemoveAllPlayers();
-                            playerQueue.Clear();
-                            createQueue.Clear();
-                            listBox1.Items.Clear();
-                            sendQueue.Clear();
-                            TimedMessage hideMessage = new TimedMessage("Server shut down." , 5);
-                            hideMessage.StartPosition = FormStartPosition.CenterParent;
-                            hideMessage.ShowDialog(this);
-                            btnSend.Enabled = false;
-                            buttonChangeModels.Enabled = false;
-                            bAircraftShare.Enabled = false;
-                            bMyControls.Enabled = false;
-                            buttonRequestTimeWeather.Enabled = false;
-                            buttonConnect.Enabled = true;
+                            case DataIdentifier.ServerShutdown:
+                                connected = false;
+                                MainDialog.Instance.Network_RemoveAllPlayers();
+                                playerQueue.Clear();
+                                createQueue.Clear();
+                                listBox1.Items.Clear();
+                                sendQueue.Clear();
+                                TimedMessage hideMessage = new TimedMessage("Server shut down." , 5);
+                                hideMessage.StartPosition = FormStartPosition.CenterParent;
+                                hideMessage.ShowDialog(this);
+                                btnSend.Enabled = false;
+                                buttonChangeModels.Enabled = false;
+                                bAircraftShare.Enabled = false;
+                                bMyControls.Enabled = false;
+                                buttonRequestTimeWeather.Enabled = false;
+                                buttonConnect.Enabled = true;
                             
-                            btnExit_Click(null, null);
-                            return;
+                                btnExit_Click(null, null);
+                                return;
 
-                        case DataIdentifier.Reload:
-                            connected = false;
-                            MainDialog.Instance.Network_RemoveAllPlayers();
-                            clientList.Clear();
-                            listBox1.Items.Clear();
-                            playerQueue.Clear();
-                            createQueue.Clear();
-                            sendQueue.Clear();
-                            if (clientSocket != null)
-                            {
-                                try
+                            case DataIdentifier.Reload:
+                                connected = false;
+                                MainDialog.Instance.Network_RemoveAllPlayers();
+                                clientList.Clear();
+                                listBox1.Items.Clear();
+                                playerQueue.Clear();
+                                createQueue.Clear();
+                                sendQueue.Clear();
+                                if (clientSocket != null)
                                 {
-                                    clientSocket.Close();
+                                    try
+                                    {
+                                        clientSocket.Close();
+                                    }
+                                    catch (Exception) { }
+                                    // closed: no logout from it when the window closes
+                                    clientSocket = null;
                                 }
-                                catch (Exception) { }
-                                // closed: no logout from it when the window closes
-                                clientSocket = null;
-                            }
-                            MainDialog.Instance.RemoveAllObjects();
-                            MessageBox.Show("Server reloading - please reconnect!", "AiTracker X Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            toolStripStatusLabel1.Text = "Ready to connect on <" + profile.ServerAdress + "> UDP port <" + profile.UDPPort + ">";
-                            btnSend.Enabled = false;
-                            buttonChangeModels.Enabled = false;
-                            bAircraftShare.Enabled = false;
-                            bMyControls.Enabled = false;
-                            buttonRequestTimeWeather.Enabled = false;
-                            buttonConnect.Enabled = true;
-                            return;
-                    }
+                                MainDialog.Instance.RemoveAllObjects();
+                                MessageBox.Show("Server reloading - please reconnect!", "AiTracker X Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                toolStripStatusLabel1.Text = "Ready to connect on <" + profile.ServerAdress + "> UDP port <" + profile.UDPPort + ">";
+                                btnSend.Enabled = false;
+                                buttonChangeModels.Enabled = false;
+                                bAircraftShare.Enabled = false;
+                                bMyControls.Enabled = false;
+                                buttonRequestTimeWeather.Enabled = false;
+                                buttonConnect.Enabled = true;
+                                return;
+                        }
+                        goOn = true;
+                    });
+                    if (!goOn) return;
                 }
                 catch (SocketException)
                 {
