@@ -102,7 +102,8 @@ namespace AiTrackerX.Tests
                 Client client = Login();
                 try
                 {
-                    Assert.Equal("Connected on <127.0.0.1> UDP port <" + session.Port + ">", Ui.Run(() => ((StatusStrip)Ui.Get(client, "statusStrip1")).Items[0].Text));
+                    // "Connected on <server>...", which the one-second loop's keep-alive rewrites as "Server-IP <server>...".
+                    Assert.Contains("<127.0.0.1> UDP port <" + session.Port + ">", Ui.Run(() => ((StatusStrip)Ui.Get(client, "statusStrip1")).Items[0].Text));
                     using (Peer bob = new Peer(session, "Bob"))
                     {
                         Ui.Run(() => ((TextBox)Ui.Get(client, "txtMessage")).Text = "hello bob");

@@ -14,22 +14,14 @@ namespace AiTrackerX.Tests
         /// </summary>
         static Client Join(Session session)
         {
-            MainDialog main = Sim.Start();
-            Sim.Connect();
+            Sim.Start();
             // The new main window has read the settings file again.
             Definitions.Instance.ServerAdress = "127.0.0.1";
             Definitions.Instance.UDPPort = session.Port;
             Definitions.Instance.DisplayOtherPlayers = true;
             Definitions.Instance.SendOwnData = true;
             Definitions.Instance.SendATC = false;
-            Ui.Click(main, "buttonNetwork");
-            Form network = Ui.WaitForWindow(f => f is NetworkHandler);
-            Ui.Click(network, "button_RunClient");
-            Ui.WaitFor(() => main.client != null && main.client.Visible);
-            Client client = Ui.Run(() => main.client);
-            Ui.Click(client, "buttonConnect");
-            Ui.WaitFor(() => (bool)Ui.Get(client, "connected"));
-            return client;
+            return NetworkTests.Login();
         }
 
         static void Leave(Client client)
