@@ -12,7 +12,7 @@ using Xunit;
 namespace AiTrackerX.Tests
 {
     /// <summary>
-    /// The session server stand-in (stubs/Server, built first), started on 127.0.0.1 for one
+    /// The session server stand-in (stubs/Server, built with the tests), started on 127.0.0.1 for one
     /// test. Lines typed go to its standard input; the lines it prints are kept.
     /// </summary>
     sealed class Session : IDisposable

@@ -1,7 +1,7 @@
 // Stand-in for the session server (the game's server, which is not rebuilt here). Written for this
 // project so the client's network jobs (Network/Client.cs) can run here; it is not the real server.
 // Usage: SessionServer [port=6076] [METAR]. Lines on stdin "<DataIdentifier name|number> <message>"
-// go to every client. See shared protocol.md, "Server stand-in behaviour".
+// go to every client. See the README, "Stand-ins".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,9 +9,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using AiTrackerX.Network;
-
-// Packet.cs has "using AiTrackerX.Helpers;", whose real contents are not compiled here.
-namespace AiTrackerX.Helpers { }
 
 namespace SessionServer
 {
