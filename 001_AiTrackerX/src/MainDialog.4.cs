@@ -252,9 +252,8 @@ namespace AiTrackerX
             diff = (newPos.Latitude - oldPos.Latitude) * 420012.384 / passedSeconds;
             mREST.velocityZ = diff;
 
-            // The east-west velocity is scaled by the cosine of the value passed in, as written;
-            // only the sign and magnitude of that product reach velocityX.
-            diff = ((newPos.Longitude - oldPos.Longitude) * Math.Cos(newPos.Longitude) * 420012.384 / passedSeconds);
+            // The east-west velocity is scaled by the cosine of the latitude, in radians.
+            diff = ((newPos.Longitude - oldPos.Longitude) * Math.Cos(newPos.Latitude * Math.PI / 180.0) * 420012.384 / passedSeconds);
             mREST.velocityX = diff;
 
             // Objekt auf simconnect an diese pos setzen
