@@ -260,9 +260,9 @@ namespace AiTrackerX
 
             simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_HEADING_SET, EncodeInt(retSet.headingrate), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
 
-            // A signed comparison: only a bearing more than 1 degree to one side halts forward
-            // motion; the slow variant below uses the absolute value.
-            if (headingDif > 1.0 * (Math.PI / 180))
+            // A bearing more than 1 degree to either side halts forward motion, as in the slow
+            // variant below.
+            if (Math.Abs(headingDif) > 1.0 * (Math.PI / 180))
             {
                 simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_AHEAD_SET, EncodeInt(0), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
                 return;
@@ -563,10 +563,9 @@ namespace AiTrackerX
         {
             if (velocity1 < 0 && velocity2 > 0)
             {
-                // Both terms are positive here, so per is positive; for example, velocity1 = -2
-                // and velocity2 = 4 gives 0.25 + 2 = 2.25, which is replaced by 0.25, so the
-                // result is 1.
-                double per = (1 / velocity2) - velocity1;
+                // The gap between the two is positive here; for example, velocity1 = -2 and
+                // velocity2 = 4 gives 1 / 6, so the result is 0.67.
+                double per = 1 / (velocity2 - velocity1);
                 if (per > 1)
                     per = 0.25;
                 double reval = velocity2 * per;
@@ -575,10 +574,9 @@ namespace AiTrackerX
 
             if (velocity1 > 0 && velocity2 < 0)
             {
-                // Here 1/velocity1 is positive and -velocity2 is positive; for example, velocity1
-                // = 0.5 and velocity2 = -0.1 gives 2 + 0.1 = 2.1, then 0.25, so the result is
-                // -0.025.
-                double per = (1 / velocity1) - velocity2;
+                // Here the gap is positive too; for example, velocity1 = 0.5 and velocity2 = -0.1
+                // gives 1 / 0.6 = 1.67, then 0.25, so the result is -0.025.
+                double per = 1 / (velocity1 - velocity2);
                 if (per > 1)
                     per = 0.25;
                 double reval = velocity2 * per;
