@@ -773,13 +773,22 @@ namespace AiTrackerX.AiPlanes
         public int GetFreeNetworkDataRequest()
         {
             MainDialog.DATA_REQUESTS count = MainDialog.DATA_REQUESTS.NETWORK_PLANE_DATA_BASE;
-            // The upper bound is a fixed 1399. Only Network_Players is checked, so simple objects
-            // and chasers are not counted, and their request ids can be handed out again.
+            // The upper bound is a fixed 1399. Only Network_Players and simObjects are checked, so
+            // chasers are not counted, and their request ids can be handed out again.
             for (int ct = 0; (int)count + ct <= 1399; ct++)
             {
                 bool checkAgain = false;
 
                 foreach (AiAircraft ac in MainDialog.Instance.Network_Players)
+                {
+                    if ((int)ac.boundDataRequest() == (int)count + ct)
+                    {
+                        checkAgain = true;
+                        break;
+                    }
+                }
+
+                foreach (AiAircraft ac in MainDialog.Instance.simObjects)
                 {
                     if ((int)ac.boundDataRequest() == (int)count + ct)
                     {
