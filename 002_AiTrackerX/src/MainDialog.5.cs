@@ -179,9 +179,9 @@ namespace AiTrackerX
             if (velocity > 0) rate *= -1;
             retSet.headingrate = rate;
             simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_HEADING_SET, EncodeInt(retSet.headingrate), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
-            // Forward motion is halted while the heading error exceeds one degree in the positive
-            // direction, so the turn happens before closing in.
-            if (headingDelta > (1.0 / 180) * Math.PI)
+            // Forward motion is halted while the heading error exceeds one degree to either side,
+            // so the turn happens before closing in.
+            if (Math.Abs(headingDelta) > (1.0 / 180) * Math.PI)
             {
                 simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_AHEAD_SET, EncodeInt(0), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
                 return;
@@ -442,14 +442,14 @@ namespace AiTrackerX
             if (velocity1 < 0 && velocity2 > 0)
             {
                 //Dampen the acceleration so it is slower in speeding up than slowing down
-                double ratio = 1.0 / velocity2 - velocity1;
+                double ratio = 1.0 / (velocity2 - velocity1);
                 if (ratio > 1) ratio = 0.25;
                 return velocity2 * ratio;
             }
             else
                 if (velocity1 > 0 && velocity2 < 0)
             {
-                double ratio = 1.0 / velocity1 - velocity2;
+                double ratio = 1.0 / (velocity1 - velocity2);
                 if (ratio > 1) ratio = 0.25;
                 return velocity2 * ratio;
             }
