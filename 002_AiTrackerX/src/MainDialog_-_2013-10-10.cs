@@ -203,8 +203,8 @@ namespace AiTrackerX
 			val = (newPos.Latitude - oldPos.Latitude) * 420012.38399999996 / passedSeconds;
 			m.velocityZ = val;
 			
-			// Note the cosine is taken of the raw longitude value, as passed.
-			val = (newPos.Longitude - oldPos.Longitude) * Math.Cos(newPos.Longitude) * 420012.38399999996 / passedSeconds;
+			// Note the cosine is taken of the latitude, converted from degrees to radians.
+			val = (newPos.Longitude - oldPos.Longitude) * Math.Cos(newPos.Latitude * Math.PI / 180.0) * 420012.38399999996 / passedSeconds;
 			m.velocityX = val;
 			
 			simconnect.SetDataOnSimObject(DEFINITIONS.AC_MOVEMENT_FOLLOW, objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, m);
