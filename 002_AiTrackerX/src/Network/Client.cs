@@ -209,7 +209,7 @@ namespace AiTrackerX.Network
                 playerQueue.Clear();
                 createQueue.Clear();
                 listBox1.Items.Clear();
-                sendQueue.Clear();
+                lock (sendQueue) sendQueue.Clear();
                 new TimedMessage("Server disconnected!", 5) { StartPosition = FormStartPosition.CenterParent}.ShowDialog(this);
                 
                 btnSend.Enabled = false;
@@ -237,6 +237,7 @@ namespace AiTrackerX.Network
             // Packets that need confirmation are sent again on every call until a Confirmation
             // with the same Id removes them. At most sendQueueSize (100) go out per call, and the
             // rest wait for a later call.
+            lock (sendQueue)
             foreach(Packet p in sendQueue)
             {
                 byte[] mms = p.GetDataStream();
@@ -324,7 +325,7 @@ namespace AiTrackerX.Network
             // Packets that need confirmation are sent once here and again by KeepAlive until they
             // are confirmed.
             if(needConfirmation)
-                sendQueue.Add(p);
+                lock (sendQueue) sendQueue.Add(p);
 
             clientSocket.BeginSendTo(data, 0, data.Length, SocketFlags.None, epServer, new AsyncCallback(SendData), null);
             
@@ -490,13 +491,16 @@ namespace AiTrackerX.Network
                             // anything else.
                             id = int.Parse(packetReceived.ChatMessage);
 
-                            btnSend.Enabled = true;
-                            buttonChangeModels.Enabled = true;
-                            bMyControls.Enabled = false;
-                            buttonRequestTimeWeather.Enabled = true;
-                            buttonConnect.Enabled = false;
-                            toolStripStatusLabel1.Text = "Connected on <" + profile.ServerAdress +
-                                               "> UDP port <" + profile.UDPPort + ">";
+                            this.Invoke((MethodInvoker)delegate
+                            {
+                                btnSend.Enabled = true;
+                                buttonChangeModels.Enabled = true;
+                                bMyControls.Enabled = false;
+                                buttonRequestTimeWeather.Enabled = true;
+                                buttonConnect.Enabled = false;
+                                toolStripStatusLabel1.Text = "Connected on <" + profile.ServerAdress +
+                                                   "> UDP port <" + profile.UDPPort + ">";
+                            });
                             // connected must already be true here, because SendConfimation returns
                             // without sending while disconnected.
                             SendConfimation(packetReceived);
@@ -576,17 +580,20 @@ namespace AiTrackerX.Network
                         case DataIdentifier.AcceptAircraftShare:
                             this.Invoke(displayMessageDelegate, new object[] { "Aircraft share has been accepted" });
                             MainDialog.Instance.Network_InitClientAircraftShare();
-                            bAircraftShare.Text = "End Aircraft Sharing";
-                            bMyControls.Enabled = true;
+                            this.Invoke((MethodInvoker)delegate
+                            {
+                                bAircraftShare.Text = "End Aircraft Sharing";
+                                bMyControls.Enabled = true;
+                            });
                             // After an accepted share, the weight sync is requested with
                             // confirmation, so it is resent until the server answers.
                             SendString(DataIdentifier.RequestWeightSync, this.id + "", true);
                             break;
 
                         case DataIdentifier.DenyAircraftShare:
-                            bAircraftShare.Text = "Request Aircraft Sharing";
+                            this.Invoke((MethodInvoker)delegate { bAircraftShare.Text = "Request Aircraft Sharing"; });
                             this.Invoke(displayMessageDelegate, new object[] { "Aircraft share has been denied" });
-                            bMyControls.Enabled = false;
+                            this.Invoke((MethodInvoker)delegate { bMyControls.Enabled = false; });
                             break;
 
                         case DataIdentifier.RequestAircraftShare:
@@ -619,6 +626,7 @@ namespace AiTrackerX.Network
 
                         case DataIdentifier.Confirmation:
                             // delete confirmed values
+                            lock (sendQueue)
                             for (int i = 0; i < sendQueue.Count; i++)
                             {
                                 // Only the first queued packet with the matching Id is removed.
@@ -666,17 +674,20 @@ namespace AiTrackerX.Network
                             MainDialog.Instance.Network_RemoveAllPlayers();
                             playerQueue.Clear();
                             createQueue.Clear();
-                            listBox1.Items.Clear();
-                            sendQueue.Clear();
-                            new TimedMessage("Server shut down.", 5) { StartPosition = FormStartPosition.CenterParent }.ShowDialog(this);
+                            this.Invoke((MethodInvoker)delegate
+                            {
+                                listBox1.Items.Clear();
+                                lock (sendQueue) sendQueue.Clear();
+                                new TimedMessage("Server shut down.", 5) { StartPosition = FormStartPosition.CenterParent }.ShowDialog(this);
 
-                            btnSend.Enabled = false;
-                            buttonChangeModels.Enabled = false;
-                            bAircraftShare.Enabled = false;
-                            bMyControls.Enabled = false;
-                            buttonRequestTimeWeather.Enabled = false;
-                            buttonConnect.Enabled = true;
-                            btnExit_Click(null, null);
+                                btnSend.Enabled = false;
+                                buttonChangeModels.Enabled = false;
+                                bAircraftShare.Enabled = false;
+                                bMyControls.Enabled = false;
+                                buttonRequestTimeWeather.Enabled = false;
+                                buttonConnect.Enabled = true;
+                                btnExit_Click(null, null);
+                            });
                             // This returns without arming the receive again, so nothing more is
                             // read on this socket.
                             return;
@@ -685,10 +696,10 @@ namespace AiTrackerX.Network
                             connected = false;
                             MainDialog.Instance.Network_RemoveAllPlayers();
                             clientList.Clear();
-                            listBox1.Items.Clear();
+                            this.Invoke((MethodInvoker)delegate { listBox1.Items.Clear(); });
                             playerQueue.Clear();
                             createQueue.Clear();
-                            sendQueue.Clear();
+                            lock (sendQueue) sendQueue.Clear();
                             // The socket is closed and the receive isn't armed again.
                             // btnConnect_Click creates a new socket for the reconnect.
                             if (clientSocket != null)
@@ -702,15 +713,18 @@ namespace AiTrackerX.Network
                                 }
                             }
                             MainDialog.Instance.RemoveAllObjects();
-                            MessageBox.Show("Server reloading - please reconnect!", "AiTracker X Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            toolStripStatusLabel1.Text = "Ready to connect on <" + profile.ServerAdress +
-                                              "> UDP port <" + profile.UDPPort + ">";
-                            btnSend.Enabled = false;
-                            buttonChangeModels.Enabled = false;
-                            bAircraftShare.Enabled = false;
-                            bMyControls.Enabled = false;
-                            buttonRequestTimeWeather.Enabled = false;
-                            buttonConnect.Enabled = true;
+                            this.Invoke((MethodInvoker)delegate
+                            {
+                                MessageBox.Show("Server reloading - please reconnect!", "AiTracker X Client", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                toolStripStatusLabel1.Text = "Ready to connect on <" + profile.ServerAdress +
+                                                  "> UDP port <" + profile.UDPPort + ">";
+                                btnSend.Enabled = false;
+                                buttonChangeModels.Enabled = false;
+                                bAircraftShare.Enabled = false;
+                                bMyControls.Enabled = false;
+                                buttonRequestTimeWeather.Enabled = false;
+                                buttonConnect.Enabled = true;
+                            });
                             return;
                     }
                 }
