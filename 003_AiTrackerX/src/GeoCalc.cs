@@ -67,7 +67,7 @@ namespace AiTrackerX
 
         /// <summary>
         /// Spherical law of cosines, returning feet. Identical points can push the cosine a hair
-        /// above 1 because of rounding, and Acos then returns NaN.
+        /// above 1 because of rounding, so it is limited to -1..1 before Acos.
         /// </summary>
         public static double distanceFeet(double lat1, double lon1, double lat2, double lon2)
         {
@@ -76,7 +76,7 @@ namespace AiTrackerX
             theta = lon1 - lon2;
 
             dist = Math.Sin(DegreesToRadians(lat1)) * Math.Sin(DegreesToRadians(lat2)) + Math.Cos(DegreesToRadians(lat1)) * Math.Cos(DegreesToRadians(lat2)) * Math.Cos(DegreesToRadians(theta));
-            dist = Math.Acos(dist);
+            dist = Math.Acos(Math.Max(-1.0, Math.Min(1.0, dist)));
 
             dist = RadiansToDegrees(dist);
             // Degrees of arc times 60 gives nautical miles, times 1.1515 gives statute miles, and
@@ -398,7 +398,7 @@ namespace AiTrackerX
 
             double direct_dist = Math.Sqrt(Math.Pow(alt_delta , 2) + Math.Pow(dist , 2));
             double req_speed = direct_dist / time;
-            double base_angle = -1.0 + Math.Atan(alt_delta / dist);
+            double base_angle = -1.0 * Math.Atan(alt_delta / dist);
             double m;
             double min_speed = 30; /* mps */
             m = 1 / Math.PI;
