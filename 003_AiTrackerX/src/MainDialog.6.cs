@@ -192,7 +192,7 @@ namespace AiTrackerX
 
             //forward
             // Aircraft is slewing around, stop going forward.
-            if (headingDelta > 1f * Math.PI / 180f)
+            if (Math.Abs(headingDelta) > 1f * Math.PI / 180f)
             {
                 simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_AHEAD_SET, EncodeInt(0), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
@@ -460,13 +460,13 @@ namespace AiTrackerX
         {
             if (velocity1 < 0 && velocity2 > 0)
             {
-                double mul = 1 / velocity2 - velocity1;
+                double mul = 1 / (velocity2 - velocity1);
                 if (mul > 1) mul = 0.25;
                 return velocity2 * mul;
             }
             else if (velocity1 > 0 && velocity2 < 0)
             {
-                double mul = 1 / velocity1 - velocity2;
+                double mul = 1 / (velocity1 - velocity2);
                 if (mul > 1) mul = 0.25;
                 return velocity2 * mul;
             }
