@@ -710,7 +710,7 @@
               simconnect.AddToDataDefinition(DEFINITIONS.AC_DATA, "TITLE", null, SIMCONNECT_DATATYPE.STRING256, 0, SimConnect.SIMCONNECT_UNUSED);
               simconnect.AddToDataDefinition(DEFINITIONS.AC_DATA, "CATEGORY", null, SIMCONNECT_DATATYPE.STRING64, 0, SimConnect.SIMCONNECT_UNUSED);
               simconnect.AddToDataDefinition(DEFINITIONS.AC_DATA, "EYEPOINT POSITION", "feet", SIMCONNECT_DATATYPE.XYZ, 0, SimConnect.SIMCONNECT_UNUSED);
-              simconnect.AddToDataDefinition(DEFINITIONS.AC_DATA, "PAYLOAD STATION COUNT", "Number", SIMCONNECT_DATATYPE.XYZ, 0, SimConnect.SIMCONNECT_UNUSED);
+              simconnect.AddToDataDefinition(DEFINITIONS.AC_DATA, "PAYLOAD STATION COUNT", "Number", SIMCONNECT_DATATYPE.FLOAT64, 0, SimConnect.SIMCONNECT_UNUSED);
               // DEFINITIONS.TIMEDATA
               simconnect.AddToDataDefinition(DEFINITIONS.TIMEDATA, "ZULU TIME", "seconds", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);
               simconnect.AddToDataDefinition(DEFINITIONS.TIMEDATA, "ZULU DAY OF YEAR", "Number", SIMCONNECT_DATATYPE.INT32, 0, SimConnect.SIMCONNECT_UNUSED);

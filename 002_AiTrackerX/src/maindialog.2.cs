@@ -1270,7 +1270,7 @@ namespace AiTrackerX
 
                 // payload
                 simconnect.AddToDataDefinition(DEFINITIONS.AC_DATA,
-                    "PAYLOAD STATION COUNT", "Number", SIMCONNECT_DATATYPE.XYZ, 0.0f,
+                    "PAYLOAD STATION COUNT", "Number", SIMCONNECT_DATATYPE.FLOAT64, 0.0f,
                         SimConnect.SIMCONNECT_UNUSED);
 
                 // time values
