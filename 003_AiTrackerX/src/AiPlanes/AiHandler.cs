@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LockheedMartin.Prepar3D.SimConnect;
 using System.Windows.Forms;
 
@@ -664,12 +665,12 @@ namespace AiTrackerX.AiPlanes
             int incr = 0;
 
             // Slots run from NETWORK_PLANE_DATA_BASE up to request id 1399, and a slot counts as
-            // taken only if a tracked network player is bound to it; -1 means every slot is in
-            // use.
+            // taken if a tracked network player or simple object is bound to it; -1 means every
+            // slot is in use.
             while (!((int)candidate + incr > 1399))
             {
                 bool foundInUse = false;
-                foreach (AiAircraft playerAi in MainDialog.Instance.Network_Players)
+                foreach (AiAircraft playerAi in MainDialog.Instance.Network_Players.Concat(MainDialog.Instance.simObjects))
                 {
                     if ((int)playerAi.boundDataRequest() == (int)candidate + incr)
                     {
