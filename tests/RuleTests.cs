@@ -7,7 +7,7 @@ using Xunit;
 
 namespace AiTrackerX.Tests
 {
-    /// <summary>The rules the network jobs rest on: position strings, packets, time and weather, call signs.</summary>
+    /// <summary>The rules the network jobs rest on: position strings, packets, time and weather, call signs, data requests, distances.</summary>
     public class RuleTests
     {
         [Fact]
@@ -118,6 +118,30 @@ namespace AiTrackerX.Tests
             foreach (string number in live.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                 handler.liveAI.Add(new AiAircraft("X", AiHandler.NETWORK_PLANE, "Beech Baron 58 Paint1", "", number));
             Assert.Equal(expected, handler.CheckFlightNumber(flight));
+        }
+
+        [Fact]
+        public void SimpleObjectKeepsItsNetworkDataRequest()
+        {
+            MainDialog main = Sim.Main;
+            AiAircraft boat = new AiAircraft("BOAT", AiHandler.NETWORK_PLANE, "Boat", "", "") { baseDataRequest = MainDialog.DATA_REQUESTS.NETWORK_PLANE_DATA_BASE, dataRequestOffset = 0 };
+            Ui.Run(() => main.simObjects.Add(boat));
+            try
+            {
+                Assert.Equal(1, Ui.Run(() => new AiHandler(null).GetFreeNetworkDataRequest()));
+            }
+            finally
+            {
+                Ui.Run(() => main.simObjects.Remove(boat));
+            }
+        }
+
+        [Fact]
+        public void SamePositionIsNoDistanceApart()
+        {
+            // Near the equator the cosine of two identical points rounds a hair above 1.
+            Type[] args = { typeof(double), typeof(double), typeof(double), typeof(double) };
+            Assert.Equal(0.0, typeof(MainDialog).Assembly.GetType("AiTrackerX.GeoCalc").GetMethod("distanceFeet", args).Invoke(null, new object[] { 0.08, -78.5, 0.08, -78.5 }));
         }
     }
 }
