@@ -19,7 +19,7 @@ namespace AiTrackerX
 			// The scan runs from FOLLOWED_AI_DATA_BASE up to request id 1299 inclusive. It returns
 			// the first offset that no entry in realAi has bound, or -1 when every id in that
 			// range is taken.
-			while (!((int)beginRequest + offsetCount > 1299))
+			while (!((int)beginRequest + offsetCount > (int)DATA_REQUESTS.FOLLOWED_AI_DATA_END))
 			{
 				Boolean freeToUse = true;
 				foreach (AiAircraft ai in this.realAi) 

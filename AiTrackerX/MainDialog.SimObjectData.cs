@@ -29,7 +29,7 @@ namespace AiTrackerX
             try
             {
                 // Requests 1200 thru 1299 carry the data of the real AI aircraft
-                if ((data.dwRequestID >= 1200) && (data.dwRequestID <= 1299))
+                if ((data.dwRequestID >= (uint)DATA_REQUESTS.FOLLOWED_AI_DATA_BASE) && (data.dwRequestID <= (uint)DATA_REQUESTS.FOLLOWED_AI_DATA_END))
                 {
                     acPositionStruct struc = (acPositionStruct)data.dwData[0];
 
@@ -82,7 +82,7 @@ namespace AiTrackerX
                     }
                     return;
                 }
-                else if ((data.dwRequestID >= 1700) && (data.dwRequestID <= 1799))
+                else if ((data.dwRequestID >= (uint)DATA_REQUESTS.AI_CHASER_LOOP_BASE) && (data.dwRequestID <= (uint)DATA_REQUESTS.AI_CHASER_LOOP_END))
                 {
                     where = "AI_CHASER_LOOP_BASE";
                     acPositionStruct struc = (acPositionStruct)data.dwData[0];
@@ -172,7 +172,7 @@ namespace AiTrackerX
                     }
                     return;
                 }
-                else if ((data.dwRequestID >= 1300) && (data.dwRequestID <= 1399))
+                else if ((data.dwRequestID >= (uint)DATA_REQUESTS.NETWORK_PLANE_DATA_BASE) && (data.dwRequestID <= (uint)DATA_REQUESTS.NETWORK_PLANE_DATA_END))
                 {
                     where = "NETWORK_PLANE_DATA_BASE";
                     // we have an answer from the plane whose objectid we started the request with
@@ -1124,7 +1124,7 @@ namespace AiTrackerX
                     }
                     return;
                 }
-                else if ((data.dwRequestID >= 2500) && (data.dwRequestID <= 2699))
+                else if ((data.dwRequestID >= (uint)DATA_REQUESTS.QUERY_VARIABLE_FOR_TOGGLE_BASE) && (data.dwRequestID <= (uint)DATA_REQUESTS.QUERY_VARIABLE_FOR_TOGGLE_END))
                 {
                     doubleStruct struc = (doubleStruct)data.dwData[0];
                     // Replies in the 2500–2699 range are matched to queued sim variables purely by

@@ -515,8 +515,8 @@ namespace AiTrackerX
             // Request ids 1600 to 1699 belong to per-aircraft chasers. They are matched in FIFO
             // order, so replies must arrive in the order the create calls were queued. An empty
             // queue throws here.
-            if (data.dwRequestID >= 1600 &&
-                data.dwRequestID <= 1699)
+            if (data.dwRequestID >= (uint)DATA_REQUESTS.CREATE_AI_CHASER_BASE &&
+                data.dwRequestID <= (uint)DATA_REQUESTS.CREATE_AI_CHASER_END)
             {
                 AiAircraft aip = CreateAiChaserFiFo[0];
                 CreateAiChaserFiFo.RemoveAt(0);

@@ -667,7 +667,7 @@ namespace AiTrackerX.AiPlanes
             // Slots run from NETWORK_PLANE_DATA_BASE up to request id 1399, and a slot counts as
             // taken if a tracked network player or simple object is bound to it; -1 means every
             // slot is in use.
-            while (!((int)candidate + incr > 1399))
+            while (!((int)candidate + incr > (int)MainDialog.DATA_REQUESTS.NETWORK_PLANE_DATA_END))
             {
                 bool foundInUse = false;
                 foreach (AiAircraft playerAi in MainDialog.Instance.Network_Players.Concat(MainDialog.Instance.simObjects))
