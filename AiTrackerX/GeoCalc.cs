@@ -378,7 +378,7 @@ namespace AiTrackerX
         {
             // Feet are converted to metres, giving metres per second. A time_to_go of zero gives
             // infinity.
-            double speed = distanceFeet(lat1,lon1,lat2,lon2) * 0.3048 / time_to_go;
+            double speed = distanceFeet(lat1,lon1,lat2,lon2) * Definitions.FeetInMeters / time_to_go;
             return slew_ahead_to_rate(speed);
         }
 

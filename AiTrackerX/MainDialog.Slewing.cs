@@ -84,19 +84,19 @@ namespace AiTrackerX
                 deltaSecHeading = distance / passedSeconds;
                 // The factor 0.3048 turns feet into metres before scaling. Example: 10 ft/s gives
                 // sqrt(10 × 0.3048 × 45678), which is about 373.
-                axis = Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0)));
+                axis = Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0)));
                 simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_AHEAD_SET, EncodeInt(axis), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
             else
             {
                 distance -= 200;
                 deltaSecHeading = distance / passedSeconds;
-                axis = (-1) * Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0)));
+                axis = (-1) * Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0)));
                 simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_AHEAD_SET, EncodeInt(axis), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             }
 
             deltaSecHeading = (newPos.Altitude - oldPos.Altitude) / passedSeconds;
-            axis = LinearizeRate (Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 3.084e6))));
+            axis = LinearizeRate (Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 3.084e6))));
             if (deltaSecHeading > 0) axis = (-1) * axis;
             // Only the altitude rate is smoothed against the previous value kept in retSet. The
             // other axes are sent raw.
@@ -228,7 +228,7 @@ namespace AiTrackerX
 
                 double deltaAlt = (newPos.Altitude - oldPos.Altitude);
                 deltaSecHeading = deltaAlt / passedSeconds;
-                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 3.084e6))));
+                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 3.084e6))));
                 // Vertical averaging only applies to climbs of more than 5 ft per step. Smaller
                 // changes and all descents reset the average to the current value, so a level-off
                 // or descent takes effect at once.
@@ -263,7 +263,7 @@ namespace AiTrackerX
                 var forward = Math.Cos(deltaUsedHeading) * dist;
 
                 deltaSecHeading = forward / passedSeconds;
-                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0))));
+                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0))));
                 axis2 = retSet.AverageValue(retSet.dampenForward, axis2, profile.ForwardAccuracy);
                 // Negative forward motion means the target is behind the nose. When
                 // backwardAllowed is false, the object stops instead of reversing. The averaged
@@ -283,7 +283,7 @@ namespace AiTrackerX
                 simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_AHEAD_SET, EncodeInt(retSet.forwardrate), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
 
                 deltaSecHeading = sideways / passedSeconds;
-                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0))));
+                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0))));
                 axis2 = retSet.AverageValue(retSet.dampenSideways, axis2, profile.SidewaysAccuracy);
                 if (deltaSecHeading > 0) axis2 = (-1) * axis2;
                 retSet.sidewaysrate = DampenRate(retSet.sidewaysrate, axis2);
@@ -327,7 +327,7 @@ namespace AiTrackerX
 
                     double deltaAlt = (newPos.Altitude - oldPos.Altitude);
                     deltaSecHeading = deltaAlt / passedSeconds;
-                    axis = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 3.084e6))));
+                    axis = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 3.084e6))));
                     if (deltaSecHeading > 0) axis = (-1) * axis;
                     // Same ground rule as playback: descent is commanded only above the ground.
                     if (axis <= 0 || altAboveGround > 0) simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_ALT_SET, EncodeInt(axis), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
@@ -357,7 +357,7 @@ namespace AiTrackerX
                         // backward branch below is only reached if the cap or the distance produce
                         // a negative value.
                         deltaSecHeading = limitValueMax(deltaSecHeading, 60);
-                        axis = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0))));
+                        axis = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0))));
                         if (deltaSecHeading < 0)
                         {
                             if (backwardAllowed)
@@ -408,7 +408,7 @@ namespace AiTrackerX
                 // The limit only caps positive rates, so climbs are limited here. Descents pass
                 // through uncapped.
                 if( vzLimit != 0 && deltaSecHeading > vzLimit ) deltaSecHeading = vzLimit;
-                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 3.084e6))));
+                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 3.084e6))));
                 if (deltaAlt > 5)
                 {
                     axis2 = retSet.AverageValue(retSet.dampenVertical, axis2, profile.VerticalAccuracy);
@@ -436,7 +436,7 @@ namespace AiTrackerX
                 deltaSecHeading = forward / passedSeconds;
                 // Only forward motion is capped. Backward rates are never limited by vyLimit.
                 if (vyLimit != 0 && deltaSecHeading>vyLimit ) deltaSecHeading = vyLimit;
-                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0))));
+                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0))));
                 axis2 = retSet.AverageValue(retSet.dampenForward, axis2, profile.ForwardAccuracy);
                 if ( deltaSecHeading < 0)
                 {
@@ -449,7 +449,7 @@ namespace AiTrackerX
                 // Only positive sideways rates are capped by vxLimit. Negative ones pass through
                 // unchanged.
                 if (vxLimit != 0 && deltaSecHeading > vxLimit) deltaSecHeading = vxLimit;
-                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * 0.3048 * 45678.0))));
+                axis2 = LinearizeRate(Convert.ToInt32(Math.Sqrt(Math.Abs(deltaSecHeading * Definitions.FeetInMeters * 45678.0))));
                 axis2 = retSet.AverageValue(retSet.dampenSideways, axis2, profile.SidewaysAccuracy);
                 if (deltaSecHeading > 0) axis2 = (-1) * axis2;
                 retSet.sidewaysrate = DampenRate(retSet.sidewaysrate, axis2);
