@@ -16,24 +16,24 @@ namespace AiTrackerX
         /// </summary>
         public static GeoLocation FindPointAtDistanceFrom(GeoLocation startPoint, double initialBearingDegrees, double distanceMiles)
         {
-            double a = DegreesToRadians(initialBearingDegrees);
+            double bearing = DegreesToRadians(initialBearingDegrees);
             // Angular distance in radians, using 3440 nautical miles as the earth radius. For
             // example, 60 nm gives about 0.0174 rad, roughly one degree of arc.
-            double b = distanceMiles / 3440;
-            double c = Math.Sin(b);
-            double d = Math.Cos(b);
-            double e = DegreesToRadians(startPoint.Latitude);
-            double f = DegreesToRadians(startPoint.Longitude);
-            double g = Math.Cos(e);
-            double h = Math.Sin(e);
-            double i = Math.Asin(h * d + g * c * Math.Cos(a));
+            double angularDistance = distanceMiles / 3440;
+            double sinDistance = Math.Sin(angularDistance);
+            double cosDistance = Math.Cos(angularDistance);
+            double lat1 = DegreesToRadians(startPoint.Latitude);
+            double lon1 = DegreesToRadians(startPoint.Longitude);
+            double cosLat1 = Math.Cos(lat1);
+            double sinLat1 = Math.Sin(lat1);
+            double lat2 = Math.Asin(sinLat1 * cosDistance + cosLat1 * sinDistance * Math.Cos(bearing));
             // The longitude result is not wrapped, so crossing the antimeridian can give values
             // outside -180..180.
-            double j = f + Math.Atan2(Math.Sin(a) * c * g,
-                              d - h * Math.Sin(i));
+            double lon2 = lon1 + Math.Atan2(Math.Sin(bearing) * sinDistance * cosLat1,
+                              cosDistance - sinLat1 * Math.Sin(lat2));
             // The quad sets are cloned so that the new point never shares throttle, combustion or
             // propeller arrays with the start point.
-            return new GeoLocation(RadiansToDegrees(i), RadiansToDegrees(j), startPoint.Altitude, startPoint.Pitch, startPoint.Bank, 
+            return new GeoLocation(RadiansToDegrees(lat2), RadiansToDegrees(lon2), startPoint.Altitude, startPoint.Pitch, startPoint.Bank, 
                 startPoint.Heading, startPoint.Speed, startPoint.IndicatedAirSpeed, startPoint.VerticalSpeed, startPoint.VelocityBodyX,
                 startPoint.Throttles.Clone(), startPoint.Flaps, startPoint.GearHandle, startPoint.OnGround,startPoint.Name,
                 startPoint.AfterBurner, startPoint.EngCombustion.Clone(), startPoint.PropPos.Clone(), startPoint.GearRetractable, startPoint.AileronPos, startPoint.ElevatorPos, startPoint.RudderPos, startPoint.SpoilerPos);
