@@ -18,7 +18,6 @@ namespace AiTrackerX
         private void SlewToPositionIntercept(GeoLocation oldPos, GeoLocation newPos, UInt32 objectId, double passedSeconds, SlewDataset retSet, double mach)
         {
             Double distance = GeoCalc.distanceFeet(oldPos.Latitude, oldPos.Longitude, newPos.Latitude, newPos.Longitude);
-            string s = "sec: " + passedSeconds + " dist: " + distance;
             double diff = newPos.Altitude - oldPos.Altitude;
 
             double vspeed = diff / passedSeconds;
@@ -104,7 +103,6 @@ namespace AiTrackerX
         private void SlewToPositionOff(GeoLocation oldPos, GeoLocation newPos, UInt32 objectId, double passedSeconds)
         {
             Double distance = GeoCalc.distanceFeet(oldPos.Latitude, oldPos.Longitude, newPos.Latitude, newPos.Longitude);
-            string s = "sec: " + passedSeconds + " dist: " + distance;
             simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_PITCH_SET, EncodeInt(0), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
             simconnect.TransmitClientEvent(objectId, EVENTS.AXIS_SLEW_BANK_SET, EncodeInt(0), NOTIFICATION_GROUPS.GROUP5, SIMCONNECT_EVENT_FLAG.GROUPID_IS_PRIORITY);
 
@@ -139,7 +137,6 @@ namespace AiTrackerX
         private void SlewToPositionFast(GeoLocation oldPos, GeoLocation newPos, UInt32 objectId, double passedSeconds, SlewDataset retSet, double mach)
         {
             Double distance = GeoCalc.distanceFeet(oldPos.Latitude, oldPos.Longitude, newPos.Latitude, newPos.Longitude);
-            string s = "sec: " + passedSeconds + " dist: " + distance;
 
             //vertical
             double diff = (newPos.Altitude - oldPos.Altitude) / 5;
@@ -226,7 +223,6 @@ namespace AiTrackerX
         private void SlewToPositionSlow(GeoLocation oldPos, GeoLocation newPos, UInt32 objectId, double passedSeconds, SlewDataset retSet)
         {
             Double distance = GeoCalc.distanceFeet(oldPos.Latitude, oldPos.Longitude, newPos.Latitude, newPos.Longitude);
-            string s = "sec: " + passedSeconds + " dist: " + distance;
 
             //banking
             double angleBetwin = GeoCalc.GetAngleBetweenRadians(0, oldPos.Bank);
@@ -304,7 +300,6 @@ namespace AiTrackerX
         private void MoveToPositionSlow(GeoLocation oldPos, GeoLocation newPos, UInt32 objectId, double passedSeconds, SlewDataset retSet)
         {
             Double distance = GeoCalc.distanceFeet(oldPos.Latitude, oldPos.Longitude, newPos.Latitude, newPos.Longitude);
-            string s = "sec: " + passedSeconds + " dist: " + distance;
 
             movementStruct move = new movementStruct();
 
@@ -366,7 +361,6 @@ namespace AiTrackerX
         {
             movementStruct move = new movementStruct();
             Double distance = GeoCalc.distanceFeet(oldPos.Latitude, oldPos.Longitude, newPos.Latitude, newPos.Longitude);
-            string s = "sec: " + passedSeconds + " dist: " + distance;
 
             #region dynamicSlope
             
@@ -374,7 +368,6 @@ namespace AiTrackerX
             double velocity = -1 * GeoCalc.GetAngleBetweenRadians(newPos.Bank, oldPos.Bank) / passedSeconds;
             retSet.bankvelocity = DampenVelocity(retSet.bankvelocity, velocity);
             move.rotationZ = retSet.bankvelocity;
-            s += " move.rotationZ:" + move.rotationZ;
             // The damped bank and pitch values are only recorded in s. Rotation about these axes
             // is sent as 0.
             move.rotationZ = 0;
@@ -383,22 +376,18 @@ namespace AiTrackerX
             velocity = -1 * GeoCalc.GetAngleBetweenRadians(newPos.Pitch, oldPos.Pitch) / passedSeconds;
             retSet.pitchvelocity = DampenVelocity(retSet.pitchvelocity, velocity);
             move.rotationX = retSet.pitchvelocity;
-            s += " move.rotationX:" + move.rotationX;
             move.rotationX = 0;
             
             //altitude
             velocity = (newPos.Altitude - oldPos.Altitude) / passedSeconds;
             retSet.altvelocity = DampenVelocity(retSet.altvelocity, velocity);
             move.velocityY = retSet.altvelocity;
-            s += " move.velocityY:" + move.velocityY;
 
             //heading
             double headingDelta = GeoCalc.heading_delta(newPos.Heading, oldPos.Heading);
             velocity = headingDelta / passedSeconds;
             retSet.headingvelocity = DampenVelocity(retSet.headingvelocity, velocity);
             move.rotationY = retSet.headingvelocity;
-            s += " headingDelta:" + headingDelta;
-            s += " move.rotationY:" + move.rotationY;
             
             #endregion dynamicslope
 
