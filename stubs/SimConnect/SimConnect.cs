@@ -309,7 +309,7 @@ namespace LockheedMartin.Prepar3D.SimConnect
             {
                 if (Nocase.Equals(name, "ObjectRemoved"))
                 {
-                    var e = new SIMCONNECT_RECV_EVENT_OBJECT_ADDREMOVE { uEventID = id, uGroupID = SIMCONNECT_UNUSED, dwData = U(arg) };
+                    var e = new SIMCONNECT_RECV_EVENT_OBJECT_ADDREMOVE { uEventID = id, uGroupID = SIMCONNECT_UNUSED, dwData = ToUint(arg) };
                     Add(() => OnRecvEventObjectAddremove?.Invoke(this, e));
                 }
                 else if (name.EndsWith("Loaded", StringComparison.OrdinalIgnoreCase))
@@ -318,7 +318,7 @@ namespace LockheedMartin.Prepar3D.SimConnect
                     Add(() => OnRecvEventFilename?.Invoke(this, e));
                 }
                 else
-                    Notify(id, SIMCONNECT_UNUSED, U(arg));
+                    Notify(id, SIMCONNECT_UNUSED, ToUint(arg));
             }
         }
 
@@ -326,8 +326,8 @@ namespace LockheedMartin.Prepar3D.SimConnect
         void SimEvent(string name, string arg)
         {
             var hits = simEvents.Where(kv => kv.Value.Length > 0 && Nocase.Equals(kv.Value, name)).ToList();
-            foreach (var kv in hits) Notify(kv.Key, groups.TryGetValue(kv.Key, out uint g) ? g : SIMCONNECT_UNUSED, U(arg));
-            if (hits.Count == 0 && inputs.TryGetValue(name, out uint[] m)) Notify(m[1], m[0], arg == null ? m[2] : U(arg));
+            foreach (var kv in hits) Notify(kv.Key, groups.TryGetValue(kv.Key, out uint g) ? g : SIMCONNECT_UNUSED, ToUint(arg));
+            if (hits.Count == 0 && inputs.TryGetValue(name, out uint[] m)) Notify(m[1], m[0], arg == null ? m[2] : ToUint(arg));
         }
 
         void Notify(uint evt, uint group, uint data)
@@ -463,7 +463,7 @@ namespace LockheedMartin.Prepar3D.SimConnect
                 else if (verb == "event")
                 {
                     if (Nocase.Equals(name, "AircraftLoaded") && arg != null) aircraftFile = arg;
-                    if (Nocase.Equals(name, "ObjectRemoved") && U(arg) != 0) objects.Remove(U(arg));
+                    if (Nocase.Equals(name, "ObjectRemoved") && ToUint(arg) != 0) objects.Remove(ToUint(arg));
                     c.SysEvent(name, arg);
                 }
                 else if (verb == "simevent")
@@ -480,7 +480,7 @@ namespace LockheedMartin.Prepar3D.SimConnect
         }
 
         static uint Id(Enum e) => unchecked((uint)Convert.ToInt64(e, Inv));
-        static uint U(string s) => long.TryParse(s, NumberStyles.Integer, Inv, out long l) ? unchecked((uint)l) : 0;
+        static uint ToUint(string s) => long.TryParse(s, NumberStyles.Integer, Inv, out long l) ? unchecked((uint)l) : 0;
         static object Get(Dictionary<string, object> vars, string name) => vars.TryGetValue(name, out object v) ? v : null;
         static string Text(object v) => Num(v).ToString("R", Inv);
         static double Num(object v) => v is double d ? d : double.TryParse(v as string, NumberStyles.Float, Inv, out d) ? d : 0;
