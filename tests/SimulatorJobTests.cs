@@ -9,8 +9,8 @@ using Xunit;
 namespace AiTrackerX.Tests
 {
     /// <summary>
-    /// Jobs 2-5 and 13: connect, disconnect and close, the main window's controls, the model tweak
-    /// dialog and the simulator's events, each from the program's start with the stand-in.
+    /// Connect, disconnect and close, the main window's controls, the model tweak dialog and the
+    /// simulator's events, each from the program's start with the stand-in.
     /// </summary>
     public class SimulatorJobTests
     {
