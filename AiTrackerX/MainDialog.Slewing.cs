@@ -191,7 +191,7 @@ namespace AiTrackerX
 
             movement.velocityZ = velo;
 
-            var lonDist = (newPos.Longitude - oldPos.Longitude) * Math.Cos(newPos.Latitude * Math.PI / 180.0) * 420012.38399999996;
+            var lonDist = (newPos.Longitude - oldPos.Longitude) * Math.Cos(GeoCalc.DegreesToRadians(newPos.Latitude)) * 420012.38399999996;
             velo = lonDist / passedSeconds;
             movement.velocityX = velo;
             simconnect.SetDataOnSimObject(MainDialog.DEFINITIONS.AC_MOVEMENT_FOLLOW, objectId, SIMCONNECT_DATA_SET_FLAG.DEFAULT, movement);

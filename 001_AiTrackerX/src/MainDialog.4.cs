@@ -253,7 +253,7 @@ namespace AiTrackerX
             mREST.velocityZ = diff;
 
             // The east-west velocity is scaled by the cosine of the latitude, in radians.
-            diff = ((newPos.Longitude - oldPos.Longitude) * Math.Cos(newPos.Latitude * Math.PI / 180.0) * 420012.384 / passedSeconds);
+            diff = ((newPos.Longitude - oldPos.Longitude) * Math.Cos(GeoCalc.DegreesToRadians(newPos.Latitude)) * 420012.384 / passedSeconds);
             mREST.velocityX = diff;
 
             // Objekt auf simconnect an diese pos setzen
